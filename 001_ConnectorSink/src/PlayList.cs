@@ -17,7 +17,7 @@ using System.ComponentModel;
 [GeneratedCodeAttribute("xsd", "2.0.50727.42")]
 [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
 [Serializable()]
-public class PlayList {
+public partial class PlayList {
     
     private string name;
     
@@ -54,7 +54,7 @@ public class PlayList {
 ///</summary>
 [Serializable()]
 [EditorBrowsableAttribute(EditorBrowsableState.Advanced)]
-public class TrackCollection : System.Collections.ArrayList {
+public partial class TrackCollection : System.Collections.ArrayList {
             
     public Track Add(Track track) {
         this.Add(((object)(track)));

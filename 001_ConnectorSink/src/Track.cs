@@ -33,6 +33,42 @@ public class Track  {
 
     private string fileName;
 
+    private int id;
+
+    private string clientFilePath;
+
+    private string serverFilePath;
+
+    /// <remarks/>
+    public int Id {
+        get {
+            return this.id;
+        }
+        set {
+            this.id = value;
+        }
+    }
+
+    /// <remarks/>
+    public string ClientFilePath {
+        get {
+            return this.clientFilePath;
+        }
+        set {
+            this.clientFilePath = value;
+        }
+    }
+
+    /// <remarks/>
+    public string ServerFilePath {
+        get {
+            return this.serverFilePath;
+        }
+        set {
+            this.serverFilePath = value;
+        }
+    }
+
     /// <remarks/>
     public string FileName {
         get {

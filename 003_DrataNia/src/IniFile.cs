@@ -53,8 +53,7 @@ namespace DrataNia
             if (section.Equals("MCPSOffloader"))
             {
                 string codeBase = Assembly.GetExecutingAssembly().GetName().CodeBase;
-                string path = System.IO.Path.GetDirectoryName(codeBase);
-                string loc = path.Substring(6);
+                string loc = System.IO.Path.GetDirectoryName(new Uri(codeBase).LocalPath);
 
                 //we are hardcoding the "MediaSmartClient.ini"
                 ConfigFileName = loc + defaultClientIniFileName;
@@ -500,8 +499,7 @@ namespace DrataNia
 		else
 		{
             string codeBase = Assembly.GetExecutingAssembly().GetName().CodeBase;
-			string path = System.IO.Path.GetDirectoryName(codeBase);
-			string loc = path.Substring(6);
+			string loc = System.IO.Path.GetDirectoryName(new Uri(codeBase).LocalPath);
 			
 			//now go to Program Files (left here in case future change)
 			string programPath = loc + filename;
@@ -595,8 +593,24 @@ namespace DrataNia
 		return guid;
 	}
 
+	/// <summary>
+	/// Copies the server's name, when the registry holds it, into [Login] ServerName of this file.
+	/// </summary>
 	public void UpdateServerName()
 	{
+		string serverName = RegistryHelper.GetStringValue(KeyNames.REG_TRANSPORTSVR, "Name", null);
+		if (string.IsNullOrEmpty(serverName))
+			return;
+
+		mutex.WaitOne();
+		try
+		{
+			WritePrivateProfileString("Login", "ServerName", serverName, configFileName);
+		}
+		finally
+		{
+			mutex.ReleaseMutex();
+		}
 	}
 
 	/// <summary>
@@ -796,6 +810,7 @@ namespace DrataNia
 	#region "System events from programmatic change"
 	public void FireConfigChangeEvents()
 	{
+		ConfigChangeSource.FireEvent(this);
 	}
 	#endregion
 

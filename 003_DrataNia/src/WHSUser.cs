@@ -140,8 +140,7 @@ namespace DrataNia
                     for (int counter = 0; counter < entriesread; counter++)
                     {
                         gu = (LOCALGROUP_USERS_INFO_0)Marshal.PtrToStructure(ptr, typeof(LOCALGROUP_USERS_INFO_0));
-                        // Moves the pointer by casting to int, which assumes 32-bit pointers.
-                        ptr = (IntPtr)((int)ptr + Marshal.SizeOf(typeof(LOCALGROUP_USERS_INFO_0)));
+                        ptr = IntPtr.Add(ptr, Marshal.SizeOf(typeof(LOCALGROUP_USERS_INFO_0)));
                         if (gu.groupname != null && gu.groupname.Trim() == HomeServerUsersGroup)
                             return true;
                     }
@@ -187,7 +186,7 @@ namespace DrataNia
                 for (int i = 0; i < entriesRead; i++)
                 {
                     USER_INFO_11 uinfo = (USER_INFO_11)Marshal.PtrToStructure(currentPtr, typeof(USER_INFO_11));
-                    currentPtr = (IntPtr)((int)currentPtr + Marshal.SizeOf(typeof(USER_INFO_11)));
+                    currentPtr = IntPtr.Add(currentPtr, Marshal.SizeOf(typeof(USER_INFO_11)));
 
                     // Records the first admin in enumeration order. Once adminUser is set, later
                     // scans never change it.

@@ -36,7 +36,7 @@ namespace norremex.branerex.psb.HomeServer.SI.HPHSConnector
         /// <summary>
         /// Object for Config containing all other configurations.
         /// </summary>
-        private Config cnfg;
+        private IniFile cnfg;
 
         /// <summary>
         /// Full path for Connector Service Configuration File.
@@ -78,7 +78,7 @@ namespace norremex.branerex.psb.HomeServer.SI.HPHSConnector
             //Get product version and Write it in ini file.
             IniFile prodInifile = new IniFile("ProductInfo", true);
             prodInifile.UpdateVersion();
-            cnfg = new Config("Login");
+            cnfg = new IniFile("Login", true);
             IniFile myIni = new IniFile("Language", true);
 
             //Get the language from the ini file.
@@ -89,14 +89,13 @@ namespace norremex.branerex.psb.HomeServer.SI.HPHSConnector
             Thread.CurrentThread.CurrentUICulture = ci;
             RM = new ResourceManager("norremex.branerex.psb.HomeServer.SI.HPHSConnector.frmClsService", Assembly.GetExecutingAssembly());
             string asmPath = Assembly.GetExecutingAssembly().GetName().CodeBase;
-            string path = Path.GetDirectoryName(asmPath);
-            string strTrimmedApplicationPath = path.Substring(6);
+            string strTrimmedApplicationPath = Path.GetDirectoryName(new Uri(asmPath).LocalPath);
             m_strExeConfigFile = strTrimmedApplicationPath.Substring(0) + "\\HPHSConnector.exe.config";
             
             //Get product version and Write it in ini file.
             prodInifile = new IniFile("ProductInfo", true);
             prodInifile.UpdateVersion();
-            cnfg = new Config("Login");
+            cnfg = new IniFile("Login", true);
 
             InitializeComponent();
         }
@@ -265,12 +264,12 @@ namespace norremex.branerex.psb.HomeServer.SI.HPHSConnector
                 string strLogMessage = "Unable to find registry value " + Key + @"\" + subKey + " - " + ex.Message;
                 log.Error(strLogMessage);
             }
-            strHomeServerGUID = new Config("Servers").GetValue("ipaddress", "string", null);
+            strHomeServerGUID = new IniFile("Servers", true).GetString("ipaddress", null);
 
             if (null == strHomeServerGUID)
             {
-                this.cnfg = new Config("Login");
-                strHomeServerGUID = this.cnfg.GetValue("ServerName", "string", "NULL");
+                this.cnfg = new IniFile("Login", true);
+                strHomeServerGUID = this.cnfg.GetString("ServerName", "NULL");
             }
             return strHomeServerGUID.Trim();
         }

@@ -3,22 +3,8 @@
  */
 using System;
 
-public class PlayList
+public partial class PlayList
 {
-  public TrackCollection Tracks
-  {
-    get { return tracks; }
-    set { tracks = value; }
-  }
-  private TrackCollection tracks = new TrackCollection();
-
-  public string Name
-  {
-    get { return name; }
-    set { name = value; }
-  }
-  private string name;
-
   public bool IsKeeper
   {
     get { return isKeeper; }

@@ -3,39 +3,11 @@ using System.Collections;
 /// <summary>
 /// Typed wrapper over ArrayList; lookups are linear and return the first match.
 /// </summary>
-public class TrackCollection : ArrayList
+public partial class TrackCollection : ArrayList
 {
-  public Track Add( Track track )
-  {
-    base.Add( track );
-    return track;
-  }
-
   public Track Add()
   {
     return Add( new Track() );
-  }
-
-  public void Insert( int index, Track track )
-  {
-    base.Insert( index, track );
-  }
-
-  public void RemoveTrack( Track track )
-  {
-    base.Remove( track );
-  }
-
-  public new Track this[int index]
-  {
-    get
-    {
-      return ( Track ) base[index];
-    }
-    set
-    {
-      base[index] = value;
-    }
   }
 
   public Track

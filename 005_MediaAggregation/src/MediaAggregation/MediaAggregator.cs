@@ -130,7 +130,9 @@ namespace MediaAggregation
     public void SyncWithServer()
     {
       string appData = Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData );
-      string logFile = appData + @"\MellaDor\HP MediaSmart Server\MediaAggregator.txt";
+      string logDir = appData + @"\MellaDor\HP MediaSmart Server";
+      Directory.CreateDirectory( logDir );
+      string logFile = logDir + @"\MediaAggregator.txt";
       bool bBeginCopy = false;
 
       try

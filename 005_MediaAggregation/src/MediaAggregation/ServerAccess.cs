@@ -241,7 +241,9 @@ namespace MediaAggregation
     {
       string retStr = serverFP;
       retStr = retStr.Replace( serverTrackPath, "" );
-      retStr = retStr.Insert( retStr.IndexOf( @"\" ), ":" );
+      // A client path without a drive folder (as under Mono) has no colon to restore.
+      if ( retStr.IndexOf( @"\" ) > -1 )
+        retStr = retStr.Insert( retStr.IndexOf( @"\" ), ":" );
       return retStr;
     }
     
@@ -253,7 +255,8 @@ namespace MediaAggregation
     XlateClientFilePath2Server( string clientFP )
     {
       string retStr = clientFP;
-      retStr = serverTrackPath + retStr.Replace( ":", "" );
+      // Normalized as LoadLibraryXml normalizes the paths it reads back, so the two compare equal.
+      retStr = Path.GetFullPath( serverTrackPath + retStr.Replace( ":", "" ) );
       return retStr;
     }
     

@@ -177,7 +177,7 @@ namespace norremex.branerex.psb.HomeServer.ControlCentre
         }
 
         // Main Constructor
-        public DoTaskMain(string[] args)
+        public DoTaskMain(string[] args) : this()
         {
             iniUserSpecificSettings = new IniFile("Login", true);
             iniMCPCSettings = new IniFile("MCPSOffloader", true);

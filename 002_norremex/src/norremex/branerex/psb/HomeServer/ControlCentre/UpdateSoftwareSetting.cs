@@ -97,6 +97,16 @@ namespace norremex.branerex.psb.HomeServer.ControlCentre
             }
         }
 
+        private void btnCancel_Click(object sender, System.EventArgs e)
+        {
+            this.MdiParent.Close();
+        }
+
+        private void btnDone_Click(object sender, System.EventArgs e)
+        {
+            this.MdiParent.Close();
+        }
+
         protected override void Dispose( bool disposing )
         {
             if( disposing )
@@ -253,6 +263,7 @@ namespace norremex.branerex.psb.HomeServer.ControlCentre
             this.btnCancel.TabIndex = 16;
             this.btnCancel.Text = "Cancel";
             this.btnCancel.UseVisualStyleBackColor = true;
+            this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
             // 
             // btnDone
             // 
@@ -262,6 +273,7 @@ namespace norremex.branerex.psb.HomeServer.ControlCentre
             this.btnDone.TabIndex = 15;
             this.btnDone.Text = "Done";
             this.btnDone.UseVisualStyleBackColor = true;
+            this.btnDone.Click += new System.EventHandler(this.btnDone_Click);
             // 
             // lblMCPHeading
             // 

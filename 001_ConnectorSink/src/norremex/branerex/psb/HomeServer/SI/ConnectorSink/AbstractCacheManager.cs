@@ -120,6 +120,7 @@ namespace norremex.branerex.psb.HomeServer.SI.ConnectorSink
             // Writes the name without checking it, so a null or empty name is stored just as
             // given.
             iniFile.SetString("LocalDomainUrl", name);
+            iniFile.Save();
         }
 
         /// <summary>

@@ -1,0 +1,100 @@
+using System;
+using System.Text;
+using System.Threading;
+using Microsoft.Win32;
+
+namespace DrataNia
+{
+    /// <summary>
+    /// Watches one registry key and raises RegChanged when it changes. The registry gives no change
+    /// notification here, so a background thread compares snapshots of the key at an interval:
+    /// value names and values for Value, sub-key names for Key.
+    /// </summary>
+    public class RegistryMonitor
+    {
+        private const int PollIntervalMs = 250;
+
+        private RegistryKey registryKey;
+        private RegChangeNotifyFilter regFilter = RegChangeNotifyFilter.Key | RegChangeNotifyFilter.Value;
+        private Thread thread;
+        private volatile bool stopping;
+
+        public event EventHandler RegChanged;
+
+        public RegistryMonitor(RegistryKey registryKey)
+        {
+            this.registryKey = registryKey;
+        }
+
+        public RegChangeNotifyFilter RegChangeNotifyFilter
+        {
+            get { return regFilter; }
+            set { regFilter = value; }
+        }
+
+        public void Start()
+        {
+            if (thread != null)
+                return;
+            stopping = false;
+            thread = new Thread(MonitorThread);
+            thread.IsBackground = true;
+            thread.Start();
+        }
+
+        public void Stop()
+        {
+            stopping = true;
+            if (thread != null && thread != Thread.CurrentThread)
+                thread.Join();
+            thread = null;
+        }
+
+        private string Snapshot()
+        {
+            StringBuilder sb = new StringBuilder();
+            if ((regFilter & RegChangeNotifyFilter.Value) != 0)
+            {
+                foreach (string name in registryKey.GetValueNames())
+                {
+                    object value = registryKey.GetValue(name);
+                    Array array = value as Array;
+                    sb.Append(name).Append('=');
+                    if (array != null)
+                    {
+                        foreach (object item in array)
+                            sb.Append(item).Append(',');
+                    }
+                    else
+                    {
+                        sb.Append(value);
+                    }
+                    sb.Append('\n');
+                }
+            }
+            if ((regFilter & RegChangeNotifyFilter.Key) != 0)
+            {
+                foreach (string name in registryKey.GetSubKeyNames())
+                    sb.Append('\\').Append(name).Append('\n');
+            }
+            return sb.ToString();
+        }
+
+        private void MonitorThread()
+        {
+            string last = Snapshot();
+            while (!stopping)
+            {
+                Thread.Sleep(PollIntervalMs);
+                string current = Snapshot();
+                if (current != last && !stopping)
+                {
+                    last = current;
+                    EventHandler handler = RegChanged;
+                    if (handler != null)
+                        handler(this, EventArgs.Empty);
+                }
+            }
+        }
+    }
+}
