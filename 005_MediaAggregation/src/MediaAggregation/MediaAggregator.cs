@@ -124,7 +124,7 @@ namespace MediaAggregation
           }
           Thread.Sleep( TimeSpan.FromSeconds( 1 ) );
         }
-      } while ( !Exiting || curElement != null );
+      } while ( !Exiting || curElement != null || TrackList.Count > 0 );
     }
 
     public void SyncWithServer()
@@ -152,11 +152,6 @@ namespace MediaAggregation
         configuration = null;
 
         // setup worker processes to copy files
-        int maxThreads, maxCompletionPorts;
-        ThreadPool.GetMaxThreads( out maxThreads, out maxCompletionPorts );
-        // Pool threads are capped at the worker count, so the long-running workers fill the pool.
-        ThreadPool.SetMaxThreads( MaxWorkers, maxCompletionPorts );
-
         // Workers start before any track is queued and idle until the analysis enqueues copies.
         for ( int i = 0; i < MaxWorkers; ++i )
           ThreadPool.QueueUserWorkItem( new WaitCallback( StartProc ), i );

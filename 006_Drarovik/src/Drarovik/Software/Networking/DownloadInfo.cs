@@ -200,6 +200,8 @@ namespace Drarovik.Software.Networking
             length = response.ContentLength;
             // Kept because the resume check must compare against the original address's length.
             long initialContentLength = length;           // save content length
+            // Frees the connection for the requests below.
+            response.Close();
             // get the destination filename based on the response url
             request = GetRequest(response.ResponseUri);
             // A second request to the final response address, so that a redirected download is
