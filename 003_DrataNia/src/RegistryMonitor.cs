@@ -6,7 +6,7 @@ using Microsoft.Win32;
 namespace DrataNia
 {
     /// <summary>
-    /// Watches one registry key and raises RegChanged when it changes. The registry gives no change
+    /// Watches one key under HKEY_LOCAL_MACHINE and raises RegChanged when it changes. The registry gives no change
     /// notification here, so a background thread compares snapshots of the key at an interval:
     /// value names and values for Value, sub-key names for Key.
     /// </summary>
@@ -50,32 +50,42 @@ namespace DrataNia
             thread = null;
         }
 
+        /// <summary>
+        /// The key is opened anew by name for each look: the registry here spoils a held handle
+        /// once another handle of the same key is closed.
+        /// </summary>
         private string Snapshot()
         {
             StringBuilder sb = new StringBuilder();
-            if ((regFilter & RegChangeNotifyFilter.Value) != 0)
+            string name = registryKey.Name;
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(name.Substring(name.IndexOf('\\') + 1)))
             {
-                foreach (string name in registryKey.GetValueNames())
+                if (key == null)
+                    return string.Empty;
+                if ((regFilter & RegChangeNotifyFilter.Value) != 0)
                 {
-                    object value = registryKey.GetValue(name);
-                    Array array = value as Array;
-                    sb.Append(name).Append('=');
-                    if (array != null)
+                    foreach (string valueName in key.GetValueNames())
                     {
-                        foreach (object item in array)
-                            sb.Append(item).Append(',');
+                        object value = key.GetValue(valueName);
+                        Array array = value as Array;
+                        sb.Append(valueName).Append('=');
+                        if (array != null)
+                        {
+                            foreach (object item in array)
+                                sb.Append(item).Append(',');
+                        }
+                        else
+                        {
+                            sb.Append(value);
+                        }
+                        sb.Append('\n');
                     }
-                    else
-                    {
-                        sb.Append(value);
-                    }
-                    sb.Append('\n');
                 }
-            }
-            if ((regFilter & RegChangeNotifyFilter.Key) != 0)
-            {
-                foreach (string name in registryKey.GetSubKeyNames())
-                    sb.Append('\\').Append(name).Append('\n');
+                if ((regFilter & RegChangeNotifyFilter.Key) != 0)
+                {
+                    foreach (string subKeyName in key.GetSubKeyNames())
+                        sb.Append('\\').Append(subKeyName).Append('\n');
+                }
             }
             return sb.ToString();
         }

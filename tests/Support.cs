@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DrataNia;
+using Microsoft.Win32;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Puts every test run in its own folders (settings, music, event log, TEMP, the server's
+/// settings file) and starts one home-server stand-in for the whole run.
+/// </summary>
+public abstract class TestBase
+{
+    public const string TransportKey = @"SOFTWARE\Microsoft\Windows Home Server\Transport\Server";
+
+    public static readonly string Root = Path.Combine(Path.GetTempPath(), "hsclient-tests-" + Process.GetCurrentProcess().Id);
+    public static readonly string BinDir = AppDomain.CurrentDomain.BaseDirectory;
+    public static readonly string EventLogDir = Path.Combine(Root, "eventlog");
+    public static readonly string ServerConfFile = Path.Combine(Root, "server.ini");
+
+    static Process server;
+    static int port;
+
+    static TestBase()
+    {
+        Directory.CreateDirectory(Path.Combine(Root, "temp"));
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
+        Environment.SetEnvironmentVariable("XDG_MUSIC_DIR", Path.Combine(Root, "Music"));
+        Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + EventLogDir);
+        Environment.SetEnvironmentVariable("TEMP", Path.Combine(Root, "temp"));
+        Environment.SetEnvironmentVariable("HP_CONF_FILE", ServerConfFile);
+        File.WriteAllText(ServerConfFile, "[Webshare]\nDomainUrl=https://home.example\n");
+        AppDomain.CurrentDomain.ProcessExit += delegate
+        {
+            if (server != null && !server.HasExited)
+                server.Kill();
+            Registry.LocalMachine.DeleteSubKeyTree(TransportKey, false);
+        };
+    }
+
+    protected TestBase()
+    {
+        // A fresh copy of the client settings for every test, as a new user would get it.
+        string clientIni = ClientIniPath;
+        if (File.Exists(clientIni))
+            File.Delete(clientIni);
+        Registry.LocalMachine.DeleteSubKeyTree(TransportKey, false);
+    }
+
+    public static string ClientIniPath
+    {
+        get
+        {
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                "MellaDor", "IXVEVO MediaSmart Server", "IXVEVO MediaSmart Client.ini");
+        }
+    }
+
+    /// <summary>The name the clients use for the stand-in server, started on first use.</summary>
+    public static string ServerName
+    {
+        get
+        {
+            if (server == null)
+            {
+                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                ProcessStartInfo start = new ProcessStartInfo("mono",
+                    "\"" + Path.Combine(BinDir, "..", "stubs", "HomeServer.exe") + "\" localhost " + port);
+                start.UseShellExecute = false;
+                server = Process.Start(start);
+                WaitFor(delegate
+                {
+                    try
+                    {
+                        new WebClient().DownloadString("http://localhost:" + port + "/MediaSmartUpdate/rest/interval");
+                        return true;
+                    }
+                    catch (WebException)
+                    {
+                        return false;
+                    }
+                }, 20000);
+            }
+            return "localhost:" + port;
+        }
+    }
+
+    /// <summary>The stand-in server's disk, reached by the clients as \\ServerName.</summary>
+    public static string ServerDisk
+    {
+        get { return "/" + ServerName; }
+    }
+
+    public static void SetServerSettings(string text)
+    {
+        File.WriteAllText(Path.Combine(ServerDisk, "IXVEVO MediaSmart Server.ini"), text);
+    }
+
+    public static void RecordServerName(string name)
+    {
+        RegistryHelper.SetStringValue(TransportKey, "Name", name);
+    }
+
+    public static IniFile ClientSection(string section)
+    {
+        return new IniFile(section, true);
+    }
+
+    /// <summary>Every event log entry written so far under the given source.</summary>
+    public static string EventLogText(string source)
+    {
+        string folder = Path.Combine(EventLogDir, "Application");
+        string text = "";
+        if (Directory.Exists(folder))
+        {
+            foreach (string file in Directory.GetFiles(folder))
+            {
+                string entry = File.ReadAllText(file).Replace("\0", "");
+                if (entry.Contains("Source: " + source + "\n"))
+                    text += entry + "\n";
+            }
+        }
+        return text;
+    }
+
+    /// <summary>Pumps this thread's window messages until the condition holds.</summary>
+    public static bool WaitFor(Func<bool> condition, int timeoutMs)
+    {
+        Stopwatch watch = Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (watch.ElapsedMilliseconds > timeoutMs)
+                return false;
+            Application.DoEvents();
+            Thread.Sleep(50);
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Runs the action while a timer on this thread closes each message box it shows, and returns
+    /// their texts.
+    /// </summary>
+    public static List<string> AnsweringMessageBoxes(Action action)
+    {
+        List<string> texts = new List<string>();
+        System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+        timer.Interval = 100;
+        timer.Tick += delegate
+        {
+            foreach (Form form in new List<Form>(OpenForms()))
+            {
+                if (form.GetType().Name == "MessageBoxForm")
+                {
+                    texts.Add((string)Field(form, "msgbox_text"));
+                    form.Close();
+                }
+            }
+        };
+        timer.Start();
+        try
+        {
+            action();
+            WaitFor(delegate { return false; }, 300);
+        }
+        finally
+        {
+            timer.Stop();
+            timer.Dispose();
+        }
+        return texts;
+    }
+
+    static IEnumerable<Form> OpenForms()
+    {
+        foreach (Form form in Application.OpenForms)
+            yield return form;
+    }
+
+    public static object Field(object target, string name)
+    {
+        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+    }
+
+    public static object Call(object target, string name, params object[] args)
+    {
+        return target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+    }
+}
