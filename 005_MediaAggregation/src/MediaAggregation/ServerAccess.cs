@@ -264,7 +264,9 @@ namespace MediaAggregation
     {
       xDoc = new XmlDocument();
       xDoc.XmlResolver = null;
-      xDoc.Load( library );
+      // Read through a file stream: as a URI, a \\server path loses its server part under Mono.
+      using ( Stream stream = File.OpenRead( library ) )
+        xDoc.Load( stream );
 
       XmlNodeList trackSet;
       trackSet = xDoc.SelectNodes( "MSS_Media/iTunes/TrackList/TrackPath" );

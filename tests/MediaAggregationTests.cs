@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using MediaAggregation;
+using Xunit;
+
+public class MediaAggregatorTests : TestBase
+{
+    /// <summary>
+    /// A sync sends the console to its log file for the rest of the process; this closes the log
+    /// as the end of the process would.
+    /// </summary>
+    static void EndOfProcess(TextWriter console)
+    {
+        Console.Out.Close();
+        Console.SetOut(console);
+        Console.SetError(console);
+    }
+
+    [Fact]
+    public void SyncCopiesTheLibraryToTheMusicShareAndASecondSyncChangesNothing()
+    {
+        string music = Environment.GetFolderPath(Environment.SpecialFolder.MyMusic);
+        foreach (string file in Directory.GetFiles(Path.Combine(BinDir, "data", "Music"), "*", SearchOption.AllDirectories))
+        {
+            string copy = music + file.Substring(Path.Combine(BinDir, "data", "Music").Length);
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy, true);
+        }
+        RecordServerName(ServerName);
+        string machine = Path.Combine(ServerDisk, "Music", Environment.MachineName);
+        string user = Path.Combine(machine, Environment.UserName);
+
+        TextWriter console = Console.Out;
+        new MediaAggregator().SyncWithServer();
+        EndOfProcess(console);
+
+        string first = machine + Path.Combine(music, "Media", "first song.mp3");
+        string second = machine + Path.Combine(music, "Media", "second.mp3");
+        Assert.Equal("ID3 first", File.ReadAllText(first));
+        Assert.Equal(new[] { second, first }, File.ReadAllLines(Path.Combine(user, "Road Trip.m3u")));
+        string library = File.ReadAllText(Path.Combine(user, "Library.xml"));
+        Assert.Contains("<TrackPath>" + first + "</TrackPath>", library);
+        Assert.Contains("Road Trip.m3u</PlayListPath>", library);
+
+        DateTime written = File.GetLastWriteTimeUtc(Path.Combine(user, "Library.xml"));
+        new MediaAggregator().SyncWithServer();
+        EndOfProcess(console);
+
+        Assert.Equal(written, File.GetLastWriteTimeUtc(Path.Combine(user, "Library.xml")));
+        Assert.Equal(new[] { second, first }, File.ReadAllLines(Path.Combine(user, "Road Trip.m3u")));
+        Assert.Contains("Finish data copy", File.ReadAllText(Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MellaDor", "HP MediaSmart Server", "MediaAggregator.txt")));
+    }
+}
