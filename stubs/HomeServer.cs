@@ -27,6 +27,14 @@ public static class HomeServer
         Directory.CreateDirectory(Path.Combine(disk, "Photos"));
         Directory.CreateDirectory(Path.Combine(disk, FileNames.HPSU_UPDATE_DIRECTORY));
 
+        if (Console.IsInputRedirected)
+        {
+            // Started by another program (the tests): stops when that program closes its input.
+            Thread watcher = new Thread(() => { Console.In.ReadToEnd(); Environment.Exit(0); });
+            watcher.IsBackground = true;
+            watcher.Start();
+        }
+
         HttpListener listener = new HttpListener();
         listener.Prefixes.Add("http://*:" + port + "/");
         listener.Start();

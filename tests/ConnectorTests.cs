@@ -105,7 +105,9 @@ public class ConnectorTests : TestBase
             Application.Exit();
         };
         client.Start();
-        Application.Run(new frmClsService());
+        frmClsService connector = new frmClsService();
+        Application.Run(connector);
+        Application.ApplicationExit -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), connector, "Application_ApplicationExit");
 
         Assert.Equal("homeserver", serverName);
         Assert.Null(lastException);

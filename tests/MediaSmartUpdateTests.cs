@@ -113,13 +113,14 @@ public class FileDownloaderTests : TestBase
     {
         byte[] content = new byte[100000];
         new Random(1).NextBytes(content);
-        File.WriteAllBytes(Path.Combine(ServerDisk, FileNames.HPSU_UPDATE_DIRECTORY, "client-3.0.exe"), content);
-        string url = "http://" + ServerName + "/MediaSmartUpdate/rest/catalog/files/client-3.0.exe";
+        // Not named as a package, so that the update checks of other tests do not take it.
+        File.WriteAllBytes(Path.Combine(ServerDisk, FileNames.HPSU_UPDATE_DIRECTORY, "download.bin"), content);
+        string url = "http://" + ServerName + "/MediaSmartUpdate/rest/catalog/files/download.bin";
         string folder = Path.Combine(Root, "downloads");
         Directory.CreateDirectory(folder);
         byte[] part = new byte[40000];
         Array.Copy(content, part, part.Length);
-        File.WriteAllBytes(Path.Combine(folder, "client-3.0.exe"), part);
+        File.WriteAllBytes(Path.Combine(folder, "download.bin"), part);
 
         FileDownloader downloader = new FileDownloader();
         List<long> received = new List<long>();
@@ -128,7 +129,7 @@ public class FileDownloaderTests : TestBase
         downloader.DownloadCompleted += (s, e) => completed = e.Filename;
         downloader.Download(url, folder);
 
-        Assert.Equal(Path.Combine(folder, "client-3.0.exe"), completed);
+        Assert.Equal(Path.Combine(folder, "download.bin"), completed);
         Assert.Equal(content, File.ReadAllBytes(completed));
         Assert.True(received[0] > 40000);
         Assert.Equal(100000, received[received.Count - 1]);

@@ -30,6 +30,9 @@ public abstract class TestBase
 
     static TestBase()
     {
+        // One process hosts what the programs spread over several, with many waits on pool threads.
+        ThreadPool.SetMinThreads(64, 64);
+        ServicePointManager.DefaultConnectionLimit = 100;
         Directory.CreateDirectory(Path.Combine(Root, "temp"));
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
         Environment.SetEnvironmentVariable("XDG_MUSIC_DIR", Path.Combine(Root, "Music"));
@@ -37,12 +40,14 @@ public abstract class TestBase
         Environment.SetEnvironmentVariable("TEMP", Path.Combine(Root, "temp"));
         Environment.SetEnvironmentVariable("HP_CONF_FILE", ServerConfFile);
         File.WriteAllText(ServerConfFile, "[Webshare]\nDomainUrl=https://home.example\n");
-        AppDomain.CurrentDomain.ProcessExit += delegate
+        EventHandler cleanUp = delegate
         {
-            if (server != null && !server.HasExited)
-                server.Kill();
+            if (server != null && Directory.Exists(ServerDisk))
+                Directory.Delete(ServerDisk, true);
             Registry.LocalMachine.DeleteSubKeyTree(TransportKey, false);
         };
+        AppDomain.CurrentDomain.ProcessExit += cleanUp;
+        AppDomain.CurrentDomain.DomainUnload += cleanUp;
     }
 
     protected TestBase()
@@ -63,7 +68,10 @@ public abstract class TestBase
         }
     }
 
-    /// <summary>The name the clients use for the stand-in server, started on first use.</summary>
+    /// <summary>
+    /// The name the clients use for the stand-in server, started on first use; it stops when this
+    /// process ends and closes its input.
+    /// </summary>
     public static string ServerName
     {
         get
@@ -77,6 +85,7 @@ public abstract class TestBase
                 ProcessStartInfo start = new ProcessStartInfo("mono",
                     "\"" + Path.Combine(BinDir, "..", "stubs", "HomeServer.exe") + "\" localhost " + port);
                 start.UseShellExecute = false;
+                start.RedirectStandardInput = true;
                 server = Process.Start(start);
                 WaitFor(delegate
                 {
@@ -143,6 +152,22 @@ public abstract class TestBase
                 return false;
             Application.DoEvents();
             Thread.Sleep(50);
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Waits without pumping this thread's messages, while another thread runs a window: Mono's
+    /// window system can deadlock two threads that both handle messages.
+    /// </summary>
+    public static bool WaitQuietly(Func<bool> condition, int timeoutMs)
+    {
+        Stopwatch watch = Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (watch.ElapsedMilliseconds > timeoutMs)
+                return false;
+            Thread.Sleep(100);
         }
         return true;
     }

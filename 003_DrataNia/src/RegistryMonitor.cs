@@ -18,6 +18,7 @@ namespace DrataNia
         private RegChangeNotifyFilter regFilter = RegChangeNotifyFilter.Key | RegChangeNotifyFilter.Value;
         private Thread thread;
         private volatile bool stopping;
+        private string last;
 
         public event EventHandler RegChanged;
 
@@ -37,6 +38,7 @@ namespace DrataNia
             if (thread != null)
                 return;
             stopping = false;
+            last = Snapshot();
             thread = new Thread(MonitorThread);
             thread.IsBackground = true;
             thread.Start();
@@ -92,7 +94,6 @@ namespace DrataNia
 
         private void MonitorThread()
         {
-            string last = Snapshot();
             while (!stopping)
             {
                 Thread.Sleep(PollIntervalMs);

@@ -938,7 +938,9 @@ namespace MediaSmartUpdate
 		private void SoftwareUpdate_DownloadProgress(object fdl, Drarovik.Software.Networking.FileDownloadProgressChangedEventArgs args) 
 		{
 			if (args == null) return;		// we will always shortly get a more valid one...
-			if (args.BytesReceived > 0)
+			// Shown once: a dialog shown again from another worker thread for each block deadlocks
+			// the window system.
+			if (args.BytesReceived > 0 && progress == null)
 			{
 				ShowProgressDialog(false);
 			}
