@@ -70,6 +70,7 @@ public class CacheManagerTests : TestBase
     [Fact]
     public void RunKeepsTheServerAndTheLoginOfTheSettings()
     {
+        Directory.CreateDirectory(Path.GetDirectoryName(ClientIniPath));
         File.WriteAllText(ClientIniPath, "[Login]\nUserName=mary\npassword=pw\n[Servers]\nipaddress=192.0.2.1\n[Webshare]\n");
         CacheManager cache = new CacheManager();
         Assert.False(cache.CheckConnector());

@@ -62,12 +62,6 @@ public class DoTaskTests : TestBase
         return messages;
     }
 
-    static IEnumerable<Form> OpenForms()
-    {
-        foreach (Form form in Application.OpenForms)
-            yield return form;
-    }
-
     static T Child<T>(DoTaskMain main) where T : Form
     {
         foreach (Form child in main.MdiChildren)
@@ -120,6 +114,7 @@ public class DoTaskTests : TestBase
             RunDoTask(null, "user", "cc_server");
             // The progress dialog runs on a worker thread until the download is launched.
             Assert.True(WaitQuietly(() => EventLogText("MediaSmart Server Software Update").Contains("Launching file " + download), 30000));
+            Assert.True(WaitQuietly(() => Array.TrueForAll(new List<Form>(OpenForms()).ToArray(), f => !(f is MediaSmartUpdate.frmProgressBar)), 10000));
             Assert.Equal(content, File.ReadAllBytes(download));
         }
         finally
@@ -192,13 +187,7 @@ public class DoTaskTests : TestBase
     public void ItunesDoneCopiesTheLibraryToTheServer()
     {
         RecordServerName(ServerName);
-        string music = Environment.GetFolderPath(Environment.SpecialFolder.MyMusic);
-        foreach (string file in Directory.GetFiles(Path.Combine(BinDir, "data", "Music"), "*", SearchOption.AllDirectories))
-        {
-            string copy = music + file.Substring(Path.Combine(BinDir, "data", "Music").Length);
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy, true);
-        }
+        string music = CopyTestMusic();
         TextWriter console = Console.Out;
         try
         {

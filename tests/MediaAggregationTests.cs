@@ -19,13 +19,7 @@ public class MediaAggregatorTests : TestBase
     [Fact]
     public void SyncCopiesTheLibraryToTheMusicShareAndASecondSyncChangesNothing()
     {
-        string music = Environment.GetFolderPath(Environment.SpecialFolder.MyMusic);
-        foreach (string file in Directory.GetFiles(Path.Combine(BinDir, "data", "Music"), "*", SearchOption.AllDirectories))
-        {
-            string copy = music + file.Substring(Path.Combine(BinDir, "data", "Music").Length);
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy, true);
-        }
+        string music = CopyTestMusic();
         RecordServerName(ServerName);
         string machine = Path.Combine(ServerDisk, "Music", Environment.MachineName);
         string user = Path.Combine(machine, Environment.UserName);

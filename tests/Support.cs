@@ -125,6 +125,20 @@ public abstract class TestBase
         return new IniFile(section, true);
     }
 
+    /// <summary>Puts the test iTunes library and its music under this user's music folder.</summary>
+    public static string CopyTestMusic()
+    {
+        string music = Environment.GetFolderPath(Environment.SpecialFolder.MyMusic);
+        string data = Path.Combine(BinDir, "data", "Music");
+        foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
+        {
+            string copy = music + file.Substring(data.Length);
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy, true);
+        }
+        return music;
+    }
+
     /// <summary>Every event log entry written so far under the given source.</summary>
     public static string EventLogText(string source)
     {
@@ -172,41 +186,7 @@ public abstract class TestBase
         return true;
     }
 
-    /// <summary>
-    /// Runs the action while a timer on this thread closes each message box it shows, and returns
-    /// their texts.
-    /// </summary>
-    public static List<string> AnsweringMessageBoxes(Action action)
-    {
-        List<string> texts = new List<string>();
-        System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-        timer.Interval = 100;
-        timer.Tick += delegate
-        {
-            foreach (Form form in new List<Form>(OpenForms()))
-            {
-                if (form.GetType().Name == "MessageBoxForm")
-                {
-                    texts.Add((string)Field(form, "msgbox_text"));
-                    form.Close();
-                }
-            }
-        };
-        timer.Start();
-        try
-        {
-            action();
-            WaitFor(delegate { return false; }, 300);
-        }
-        finally
-        {
-            timer.Stop();
-            timer.Dispose();
-        }
-        return texts;
-    }
-
-    static IEnumerable<Form> OpenForms()
+    public static IEnumerable<Form> OpenForms()
     {
         foreach (Form form in Application.OpenForms)
             yield return form;
@@ -216,9 +196,5 @@ public abstract class TestBase
     {
         return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
     }
-
-    public static object Call(object target, string name, params object[] args)
-    {
-        return target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
-    }
 }
+
