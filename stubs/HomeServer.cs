@@ -1,7 +1,7 @@
 // Stand-in for the home server that the client programs talk to; not the real server. It serves
 // the update service's HTTP addresses on this machine and keeps the server's disk in the folder
 // /NAME (/NAME:PORT on another port than 80), which the clients reach as \\NAME under
-// MONO_IOMAP=all. Start: mono HomeServer.exe NAME [PORT]
+// MONO_IOMAP=all. Start: mono HomeServer.exe NAME [PORT [PID of the caller to stop with]]
 using System;
 using System.Collections.Specialized;
 using System.IO;
@@ -27,10 +27,16 @@ public static class HomeServer
         Directory.CreateDirectory(Path.Combine(disk, "Photos"));
         Directory.CreateDirectory(Path.Combine(disk, FileNames.HPSU_UPDATE_DIRECTORY));
 
-        if (Console.IsInputRedirected)
+        if (args.Length > 2)
         {
-            // Started by another program (the tests): stops when that program closes its input.
-            Thread watcher = new Thread(() => { Console.In.ReadToEnd(); Environment.Exit(0); });
+            // Started by another program (the tests) with its process id: stops when it ends.
+            string caller = "/proc/" + int.Parse(args[2]);
+            Thread watcher = new Thread(() =>
+            {
+                while (Directory.Exists(caller))
+                    Thread.Sleep(1000);
+                Environment.Exit(0);
+            });
             watcher.IsBackground = true;
             watcher.Start();
         }

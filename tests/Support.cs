@@ -70,7 +70,7 @@ public abstract class TestBase
 
     /// <summary>
     /// The name the clients use for the stand-in server, started on first use; it stops when this
-    /// process ends and closes its input.
+    /// process ends.
     /// </summary>
     public static string ServerName
     {
@@ -83,9 +83,8 @@ public abstract class TestBase
                 port = ((IPEndPoint)probe.LocalEndpoint).Port;
                 probe.Stop();
                 ProcessStartInfo start = new ProcessStartInfo("mono",
-                    "\"" + Path.Combine(BinDir, "..", "stubs", "HomeServer.exe") + "\" localhost " + port);
+                    "\"" + Path.Combine(BinDir, "..", "stubs", "HomeServer.exe") + "\" localhost " + port + " " + Process.GetCurrentProcess().Id);
                 start.UseShellExecute = false;
-                start.RedirectStandardInput = true;
                 server = Process.Start(start);
                 WaitFor(delegate
                 {
