@@ -124,26 +124,12 @@ public class DoTaskTests : TestBase
     }
 
     [Fact]
-    public void McpcShowsTheOffloadLocationAndDoneSavesTheOffloaderSettings()
+    public void McpcDoneSavesEnableOrDisableAndCancelKeepsTheSettings()
     {
         RecordServerName(ServerName);
         string shipped = File.ReadAllText(OffloaderIni);
         try
         {
-            string shown = null;
-            RunDoTask(main =>
-            {
-                MCPCSetting mcpc = Child<MCPCSetting>(main);
-                shown = ((Label)Field(mcpc, "lblMCPPath")).Text;
-                if (shown == "<offload location>")
-                    return false;
-                Assert.True(((RadioButton)Field(mcpc, "rdDisable")).Checked);
-                Click(mcpc, "btnMCPCancel");
-                return true;
-            }, "user", "cc_mcpc");
-            Assert.Equal(@"\\" + ServerName + @"\Videos\Recorded TV", shown);
-            Assert.Equal(shipped, File.ReadAllText(OffloaderIni));
-
             RunDoTask(main =>
             {
                 MCPCSetting mcpc = Child<MCPCSetting>(main);
@@ -155,6 +141,39 @@ public class DoTaskTests : TestBase
             Assert.True(offloader.GetBoolean("Enabled"));
             Assert.True(offloader.GetBoolean("RemapDrive"));
             Assert.Equal(ServerName, offloader.GetString("ServerName"));
+
+            bool shownEnabled = false;
+            RunDoTask(main =>
+            {
+                MCPCSetting mcpc = Child<MCPCSetting>(main);
+                if (((Label)Field(mcpc, "lblMCPPath")).Text == "<offload location>")
+                    return false;
+                shownEnabled = ((RadioButton)Field(mcpc, "rdEnable")).Checked;
+                ((RadioButton)Field(mcpc, "rdDisable")).Checked = true;
+                Click(mcpc, "btnMCPDone");
+                return true;
+            }, "user", "cc_mcpc");
+            Assert.True(shownEnabled);
+            offloader = ClientSection("MCPSOffloader");
+            Assert.False(offloader.GetBoolean("Enabled", true));
+            Assert.Equal("", offloader.GetString("ServerName"));
+
+            string saved = File.ReadAllText(OffloaderIni);
+            string shown = null;
+            bool shownDisabled = false;
+            RunDoTask(main =>
+            {
+                MCPCSetting mcpc = Child<MCPCSetting>(main);
+                shown = ((Label)Field(mcpc, "lblMCPPath")).Text;
+                if (shown == "<offload location>")
+                    return false;
+                shownDisabled = ((RadioButton)Field(mcpc, "rdDisable")).Checked;
+                Click(mcpc, "btnMCPCancel");
+                return true;
+            }, "user", "cc_mcpc");
+            Assert.Equal(@"\\" + ServerName + @"\Videos\Recorded TV", shown);
+            Assert.True(shownDisabled);
+            Assert.Equal(saved, File.ReadAllText(OffloaderIni));
         }
         finally
         {
@@ -226,14 +245,19 @@ public class DoTaskTests : TestBase
     }
 
     [Fact]
-    public void DraggingTheHeaderReachesUser32()
+    public void PressingTheHeaderLeavesTheWindowOpen()
     {
-        DoTaskMain main = new DoTaskMain();
-        MethodInfo drag = typeof(DoTaskMain).GetMethod("lblItuneHeader_MouseDown", BindingFlags.Instance | BindingFlags.NonPublic);
-        drag.Invoke(main, new object[] { main, new MouseEventArgs(MouseButtons.Right, 1, 10, 10, 0) });
-        TargetInvocationException host = Assert.Throws<TargetInvocationException>(
-            () => drag.Invoke(main, new object[] { main, new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0) }));
-        Assert.IsAssignableFrom<TypeLoadException>(host.InnerException);
-        main.Dispose();
+        RecordServerName(ServerName);
+        bool open = false;
+        RunDoTask(main =>
+        {
+            foreach (string handler in new[] { "lblItuneHeader_MouseDown", "pnlItuneTaskbar_MouseDown" })
+                typeof(DoTaskMain).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(main, new object[] { main, new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0) });
+            open = main.Visible && !main.IsDisposed;
+            Click(Child<MCPCSetting>(main), "btnMCPCancel");
+            return true;
+        }, "user", "cc_mcpc");
+        Assert.True(open);
     }
 }

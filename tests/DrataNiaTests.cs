@@ -62,6 +62,9 @@ public class IniFileTests : TestBase
         Assert.Equal(43, tab.GetInt("N"));
         Assert.Equal(7, tab.GetInt("Missing", 7));
         Assert.Equal(86400000L, tab.GetLong("L"));
+        tab.Save();
+        tab.Load();
+        Assert.Equal(86400000L, tab.GetLong("L"));
         Assert.Throws<FormatException>(() => tab.GetInt("Bad"));
         Assert.Throws<Exception>(() => new IniFile { WorkingSection = "" }.Load());
     }

@@ -134,6 +134,14 @@ public class FileDownloaderTests : TestBase
         Assert.True(received[0] > 40000);
         Assert.Equal(100000, received[received.Count - 1]);
 
+        // A larger file of the same name is stale: the download starts over from the first byte.
+        File.WriteAllBytes(completed, new byte[150000]);
+        received.Clear();
+        downloader.Download(url, folder);
+        Assert.Equal(content, File.ReadAllBytes(completed));
+        Assert.All(received, bytes => Assert.InRange(bytes, 1, 100000));
+        Assert.Equal(100000, received[received.Count - 1]);
+
         File.Delete(completed);
         FileDownloader cancelled = new FileDownloader();
         string status = null;

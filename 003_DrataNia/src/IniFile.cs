@@ -257,7 +257,7 @@ namespace DrataNia
 
 #region "Private INI file writing functions"
 	/// <summary>
-	/// Only string, int and bool are rendered; null and any other type become an empty string. bool
+	/// Only string, int, long and bool are rendered; null and any other type become an empty string. bool
 	/// is written as "True"/"False", which GetBoolean reads back as true/false.
 	/// </summary>
 	private string ValueString(Object val)
@@ -269,6 +269,8 @@ namespace DrataNia
 				strvalue =(string) val;
 			else if (val.GetType() == typeof(System.Int32))
 				strvalue =((int) val).ToString();
+			else if (val.GetType() == typeof(System.Int64))
+				strvalue =((long) val).ToString();
 			else if (val.GetType() == typeof(System.Boolean))
 				strvalue = ((bool) val).ToString();
 		}

@@ -233,6 +233,7 @@ namespace Drarovik.Software.Networking
                     // then this is a different file; delete it.
                     if (start > initialContentLength) {
                         File.Delete(destination);
+                        start = 0;
                         // Returns with start at 0 and the full response still open, so the
                         // download restarts from the first byte.
                         return;

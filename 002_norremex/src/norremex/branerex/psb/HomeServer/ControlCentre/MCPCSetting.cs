@@ -84,6 +84,7 @@ namespace norremex.branerex.psb.HomeServer.ControlCentre
                 DoTaskMain.iniMCPCSettings.SetString("password", "");
                 DoTaskMain.iniMCPCSettings.SetBoolean("RemapDrive", true);
                 DoTaskMain.iniMCPCSettings.SetBoolean("Enabled", false);
+                DoTaskMain.iniMCPCSettings.Save();
             }
 
             this.MdiParent.Close();
