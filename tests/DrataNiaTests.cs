@@ -172,16 +172,24 @@ public class RegistryHelperTests : TestBase, IDisposable
     [Fact]
     public void MonitorKeyRaisesRegChangedUntilStopped()
     {
-        int changes = 0;
+        int changes = 0, keyChanges = 0;
+        RegistryHelper.SetStringValue(Key, "Name", "value");
+        RegistryHelper.SetBoolValue(Key, "Flag", true);
         RegistryMonitor monitor = RegistryHelper.MonitorKey(Key, delegate { Interlocked.Increment(ref changes); });
+        RegistryMonitor keyMonitor = RegistryHelper.MonitorKey(Key, delegate { Interlocked.Increment(ref keyChanges); },
+            RegChangeNotifyFilter.Key, false);
         RegistryHelper.SetStringValue(Key, "Name", "first");
         Assert.True(WaitFor(() => changes == 1, 5000));
 
+        keyMonitor.Start();
+        Thread.Sleep(500);
         RegistryHelper.SetIntValue(Key + @"\Child", "Count", 1);
         Thread.Sleep(1000);
         Assert.Equal(1, changes);
+        Assert.Equal(1, keyChanges);
 
         monitor.Stop();
+        keyMonitor.Stop();
         RegistryHelper.SetStringValue(Key, "Name", "second");
         Thread.Sleep(1000);
         Assert.Equal(1, changes);

@@ -8,11 +8,14 @@ namespace DrataNia
     /// <summary>
     /// Watches one key under HKEY_LOCAL_MACHINE and raises RegChanged when it changes. The registry gives no change
     /// notification here, so a background thread compares snapshots of the key at an interval:
-    /// value names and values for Value, sub-key names for Key.
+    /// value names and values for Value, sub-key names for Key. The looks of all monitors are taken one at a time,
+    /// and a look that is spoiled all the same (it throws, or reads a listed value back as null) counts as no look:
+    /// it raises nothing and the next interval looks again.
     /// </summary>
     public class RegistryMonitor
     {
         private const int PollIntervalMs = 250;
+        private static readonly object LookLock = new object();
 
         private RegistryKey registryKey;
         private RegChangeNotifyFilter regFilter = RegChangeNotifyFilter.Key | RegChangeNotifyFilter.Value;
@@ -54,9 +57,24 @@ namespace DrataNia
 
         /// <summary>
         /// The key is opened anew by name for each look: the registry here spoils a held handle
-        /// once another handle of the same key is closed.
+        /// once another handle of the same key is closed. Returns null for a spoiled look.
         /// </summary>
         private string Snapshot()
+        {
+            lock (LookLock)
+            {
+                try
+                {
+                    return Look();
+                }
+                catch (Exception)
+                {
+                    return null;
+                }
+            }
+        }
+
+        private string Look()
         {
             StringBuilder sb = new StringBuilder();
             string name = registryKey.Name;
@@ -69,6 +87,8 @@ namespace DrataNia
                     foreach (string valueName in key.GetValueNames())
                     {
                         object value = key.GetValue(valueName);
+                        if (value == null)
+                            return null;
                         Array array = value as Array;
                         sb.Append(valueName).Append('=');
                         if (array != null)
@@ -98,7 +118,9 @@ namespace DrataNia
             {
                 Thread.Sleep(PollIntervalMs);
                 string current = Snapshot();
-                if (current != last && !stopping)
+                if (last == null)
+                    last = current;
+                if (current != null && current != last && !stopping)
                 {
                     last = current;
                     EventHandler handler = RegChanged;
