@@ -97,7 +97,7 @@ public class DoTaskTests : TestBase
         File.Delete(ClientIniPath);
         Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(TransportKey, false);
         List<string> messages = RunDoTask(null, "user", "cc_music");
-        Assert.Equal("No home server was found on the network.", messages[0]);
+        Assert.Equal(new[] { "No home server was found on the network." }, messages);
     }
 
     [Fact]
@@ -111,8 +111,10 @@ public class DoTaskTests : TestBase
         string download = Path.Combine(Environment.GetEnvironmentVariable("TEMP"), "client-99.0.exe");
         try
         {
-            RunDoTask(null, "user", "cc_server");
-            // The progress dialog runs on a worker thread until the download is launched.
+            // The download is launched before the task starts, and DoTask ends for its install.
+            bool started = false;
+            RunDoTask(main => started = true, "user", "cc_mcpc");
+            Assert.False(started);
             Assert.True(WaitQuietly(() => EventLogText("MediaSmart Server Software Update").Contains("Launching file " + download), 30000));
             Assert.True(WaitQuietly(() => Array.TrueForAll(new List<Form>(OpenForms()).ToArray(), f => !(f is MediaSmartUpdate.frmProgressBar)), 10000));
             Assert.Equal(content, File.ReadAllBytes(download));

@@ -70,6 +70,9 @@ public class MediaSmartUpdaterTests : TestBase
             hpsu.Save();
             Assert.True(WaitFor(() => updater.GetSettingsValues(updater.GetMSUConfig()).nDays == 7, 15000));
         }
+        // A server with no settings registered leaves the settings file as it is.
+        using (MediaSmartUpdater updater = new MediaSmartUpdater(new URLs(ServerName + "/unregistered")))
+            updater.VerifyConfig();
     }
 
     [Fact]

@@ -89,6 +89,8 @@ namespace MediaSmartUpdate
 		Drarovik.Software.Networking.FileDownloader fdl;
 		BackgroundWorker worker;
 		BackgroundWorker indicator;
+		ManualResetEvent downloadEnded = new ManualResetEvent(true);
+		InstallRequiredException installRequired;
 		bool disposed;
 
 		public MediaSmartUpdater() : this (true) {}
@@ -151,7 +153,7 @@ namespace MediaSmartUpdate
 		public void VerifyConfig()
 		{
 			Settings iniSettings = GetSettingsValues(GetIniConfig());
-			Settings msuSettings = GetSettingsValues(GetMSUConfig());
+			Settings msuSettings = GetSettingsValues();
 
 			if (iniSettings.nDays != msuSettings.nDays || iniSettings.never != msuSettings.never || 
 				iniSettings.notify != msuSettings.notify)
@@ -417,7 +419,7 @@ namespace MediaSmartUpdate
 			{
 				return Convert.ToString(nDays) + "d";
 			}
-			else if (nDays < 30)
+			else if (nDays < 28)
 			{
 				int weeks = (int) System.Math.Floor((decimal) nDays / (decimal) 7);
 				return Convert.ToString(weeks) + "w";
@@ -491,6 +493,13 @@ namespace MediaSmartUpdate
 				{
 					ShowProgressDialog(true, hideCancel);
 				}				
+
+				// A download ends before the check returns, so that the install it launches reaches the caller.
+				downloadEnded.WaitOne();
+				if (installRequired != null)
+				{
+					throw installRequired;
+				}
 			}
 			catch (InstallRequiredException ire)
 			{
@@ -591,6 +600,7 @@ namespace MediaSmartUpdate
 				worker = new BackgroundWorker();
 				worker.DoWork += new DoWorkEventHandler(worker_DoWork);
 				worker.WorkerSupportsCancellation = true;
+				downloadEnded.Reset();
 				worker.RunWorkerAsync(WebShareUrl);
 			}
 			else 
@@ -619,6 +629,11 @@ namespace MediaSmartUpdate
 			{
 				CancelProgressDialog();
 				log.Error(ex.Message, ex);
+				installRequired = ex as InstallRequiredException;
+			}
+			finally
+			{
+				downloadEnded.Set();
 			}
 		}
 
@@ -643,7 +658,10 @@ namespace MediaSmartUpdate
 					WebResponse resp = req.GetResponse();
 
 					if (!resp.ContentType.Equals("application/xml")) 
+					{
+						resp.Close();
 						return;
+					}
 
 					bool completed = false;
 					do
@@ -708,7 +726,7 @@ namespace MediaSmartUpdate
 							if (!completed)
 							{
 								// update ready in headers after reopening new response
-								resp = req.GetResponse();
+								resp = http.CreateWebRequest(pollUrl, true, true).GetResponse();
 							}
 						}
 					} while (!completed && (indicator != null && !indicator.CancellationPending));
@@ -806,7 +824,7 @@ namespace MediaSmartUpdate
 		private int UpdateStatusWithMessage(string message) 
 		{
 			string status = ExtractMessage(message);
-			if (!String.IsNullOrEmpty(status) && !status.Equals(progress.ProgressLabel))
+			if (!String.IsNullOrEmpty(status) && (progress == null || !status.Equals(progress.ProgressLabel)))
 			{
 				Label = status;
 				int last = status.LastIndexOf('.');

@@ -243,7 +243,7 @@ namespace Drarovik.Software.Networking
                         // Need to get rid of the original request.
                         response.Close();
                         request = GetRequest(url);
-                        ((HttpWebRequest)request).AddRange((int)start);
+                        ((HttpWebRequest)request).AddRange(start);
                         response = request.GetResponse();
                         // This returns a 206 if it successfully resumed.
                         if (((HttpWebResponse)Response).StatusCode != HttpStatusCode.PartialContent) {

@@ -215,6 +215,10 @@ namespace norremex.branerex.psb.HomeServer.ControlCentre
 
             //Discover Server
             DiscoverServer();
+            if (this.IsDisposed)
+            {
+                return;
+            }
 
             userName = iniUserSpecificSettings.GetString("UserName", "");
 
@@ -224,6 +228,12 @@ namespace norremex.branerex.psb.HomeServer.ControlCentre
             {
                 MediaSmartUpdater msUpdate = new MediaSmartUpdater();
                 msUpdate.CheckForSoftwareUpdate("http://" + serverName);
+            }
+            catch (InstallRequiredException)
+            {
+                // The downloaded update is being installed: this program ends for it.
+                this.Close();
+                return;
             }
             catch (Exception)
             { }

@@ -64,10 +64,12 @@ namespace norremex.branerex.psb.HomeServer.ControlCentre
 
                 try
                 {
-                    ServiceController controller = new ServiceController(agentServiceName);
-                    if (controller.Status == ServiceControllerStatus.Stopped)
+                    using (ServiceController controller = new ServiceController(agentServiceName))
                     {
-                        controller.Start();
+                        if (controller.Status == ServiceControllerStatus.Stopped)
+                        {
+                            controller.Start();
+                        }
                     }
                 }
                 catch (Exception ex)

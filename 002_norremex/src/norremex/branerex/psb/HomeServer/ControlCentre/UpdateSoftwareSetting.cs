@@ -79,6 +79,7 @@ namespace norremex.branerex.psb.HomeServer.ControlCentre
                             }
                         }
                     }
+                Myresponsedata.Close();
 
                 // Only the odd slots are shown, so the reply must list its text nodes in this
                 // fixed order; the even slots are read but never displayed. Fewer than eight
