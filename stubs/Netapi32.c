@@ -1,10 +1,12 @@
 /*
  * Stand-in for the Windows account list that DrataNia.WHSUser reads through Netapi32.dll.
  * Built as libNetapi32.so, which Mono loads for [DllImport("Netapi32.dll")]. It answers
- * NetUserEnum (level 11), NetUserGetLocalGroups (level 0) and NetApiBufferFree from a text file
+ * NetUserEnum (level 11), NetUserGetInfo (level 20), NetUserGetLocalGroups (level 0) and
+ * NetApiBufferFree from a text file
  * named by the environment variable NETAPI32_ACCOUNTS, one account a line:
  *     name|full name|privilege|flags|group,group
- * privilege: 0 guest, 1 user, 2 administrator; flags: the UF_ bits (2 disabled, 16 locked out).
+ * privilege: 0 guest, 1 user, 2 administrator; flags: the UF_ bits (2 disabled, 16 locked out),
+ * given at level 20 (level 11 carries operator privileges instead, none here).
  */
 #include <stdint.h>
 #include <stdio.h>
@@ -25,6 +27,11 @@ typedef struct {
     void *usri11_logon_hours;
     uint32_t usri11_code_page;
 } USER_INFO_11;
+
+typedef struct {
+    wchar16 *usri20_name, *usri20_full_name, *usri20_comment;
+    uint32_t usri20_flags, usri20_user_rid;
+} USER_INFO_20;
 
 typedef struct { wchar16 *groupname; } LOCALGROUP_USERS_INFO_0;
 
@@ -106,11 +113,32 @@ int NetUserEnum(const wchar16 *servername, int level, int filter, void **bufptr,
         info[i].usri11_name = put_string(&pool, list[i].name);
         info[i].usri11_full_name = put_string(&pool, list[i].full);
         info[i].usri11_priv = list[i].priv;
-        info[i].usri11_auth_flags = list[i].flags;
     }
     *bufptr = info;
     *entriesread = *totalentries = n;
     return 0;
+}
+
+int NetUserGetInfo(const wchar16 *servername, const wchar16 *username, int level, void **bufptr)
+{
+    account list[MAX_ACCOUNTS];
+    int i, n = read_accounts(list);
+    *bufptr = NULL;
+    if (n < 0 || level != 20)
+        return ERROR_ACCESS_DENIED;
+    for (i = 0; i < n; i++) {
+        if (same_name(username, list[i].name)) {
+            USER_INFO_20 *info = calloc(1, sizeof *info + (128 + 256) * sizeof(wchar16));
+            char *pool = (char *)(info + 1);
+            info->usri20_name = put_string(&pool, list[i].name);
+            info->usri20_full_name = put_string(&pool, list[i].full);
+            info->usri20_flags = list[i].flags;
+            info->usri20_user_rid = 1000 + i;
+            *bufptr = info;
+            return 0;
+        }
+    }
+    return NERR_UserNotFound;
 }
 
 int NetUserGetLocalGroups(const wchar16 *servername, const wchar16 *username, int level, int flags,

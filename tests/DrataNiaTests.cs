@@ -60,8 +60,10 @@ public class IniFileTests : TestBase
         Assert.False(tab.GetBoolean("C", true));
         Assert.True(tab.GetBoolean("Missing", true));
         Assert.Equal(43, tab.GetInt("N"));
+        Assert.Equal(43L, tab.GetLong("N"));
         Assert.Equal(7, tab.GetInt("Missing", 7));
         Assert.Equal(86400000L, tab.GetLong("L"));
+        Assert.Equal(86400000, tab.GetInt("L"));
         tab.Save();
         tab.Load();
         Assert.Equal(86400000L, tab.GetLong("L"));
@@ -244,7 +246,7 @@ public class HttpTests : TestBase
         HttpWebRequest get = new HttpBase(null, null, "", 0).CreateWebRequest("http://server.example/a", false, false);
         Assert.Equal("GET", get.Method);
         Assert.Null(get.Credentials);
-        Assert.Equal("DELETE", http.CreateWebRequest("http://server.example/a", "PUT", null, null, null, false).Method);
+        Assert.Equal("PUT", http.CreateWebRequest("http://server.example/a", "PUT", null, null, null, false).Method);
     }
 }
 
@@ -263,6 +265,9 @@ public class URLsTests : TestBase
         Assert.Equal("http://" + ServerName + "/MediaSmartUpdate/rest/catalog/updatefile?configuration="
             + System.Web.HttpUtility.UrlEncode("SoftwareVersion=1.2&BIOSVersion=B 7&Model=M1&Serial=S1"), urls.MSU_INSTALL_DOWNLOADED);
         Assert.Equal("http://localhost/MediaSmartUpdate/rest/catalog/", new URLs().MSU_CATALOG);
+        // A server that does not answer the version list gives no entries.
+        Assert.Equal("http://" + ServerName + "/off/MediaSmartUpdate/rest/catalog/updatefile?configuration=",
+            new URLs(ServerName + "/off").MSU_INSTALL_DOWNLOADED);
     }
 }
 

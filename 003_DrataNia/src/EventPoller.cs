@@ -74,7 +74,7 @@ namespace DrataNia
             // of quiecing for 1 cycle more.
             lock (syncObject)
             {
-                DateTime now = DateTime.Now;
+                DateTime now = DateTime.UtcNow;
                 // Example: an event fires at 0 ms; a change at 200 ms only sets doFire; the first
                 // timer tick later than 500 ms fires once for it.
                 if (now > lastEvent + quiesceTime)

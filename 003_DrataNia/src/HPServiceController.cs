@@ -37,25 +37,25 @@ namespace DrataNia
 			InteractiveProcess= 0x00000100,
 		}
 		[DllImport("advapi32.dll", EntryPoint="OpenSCManager", SetLastError=true)]
-		public static extern int OpenSCManager(string machineName,string databaseName,ServiceControlAccessRights desiredAccess);
+		public static extern IntPtr OpenSCManager(string machineName,string databaseName,ServiceControlAccessRights desiredAccess);
 
 		[DllImport ( "advapi32.dll" , SetLastError = true )]
-		public static extern bool CloseServiceHandle ( Int32 hSCObject );
+		public static extern bool CloseServiceHandle ( IntPtr hSCObject );
 
 		[DllImport ( "advapi32.dll" , SetLastError = true )]
-		public static extern int OpenService(Int32 hSCManager,string lpServiceName,ServiceControlAccessRights dwDesiredAccess);
+		public static extern IntPtr OpenService(IntPtr hSCManager,string lpServiceName,ServiceControlAccessRights dwDesiredAccess);
 
 		[DllImport ( "advapi32.dll" , SetLastError = true )]
-		public static extern int LockServiceDatabase(int handle);
+		public static extern IntPtr LockServiceDatabase(IntPtr handle);
  
 		[DllImport ( "advapi32.dll" , SetLastError = true )]
-		public static extern bool UnlockServiceDatabase(Int32 handle);
+		public static extern bool UnlockServiceDatabase(IntPtr handle);
   
 		[DllImport ( "advapi32.dll" , SetLastError = true )]
 		public static extern bool ChangeServiceConfig
 
 			(
-				int hService, 
+				IntPtr hService, 
 				int dwServiceType, 
 				int dwStartType, 
 				int dwErrorControl, 
@@ -72,7 +72,7 @@ namespace DrataNia
 		private static extern int QueryServiceConfig 
 
 			(
-				int hService,
+				IntPtr hService,
 				IntPtr lpServiceConfig, 
 				int cbBufSize,
 				ref int pcbBytesNeeded
@@ -95,8 +95,8 @@ namespace DrataNia
 		{
 			try
 			{
-				Int32 hSCManager = OpenSCManager(null,null,ServiceControlAccessRights.AllAccess);
-				Int32 hService = OpenService(hSCManager, serviceName ,ServiceControlAccessRights.AllAccess);
+				IntPtr hSCManager = OpenSCManager(null,null,ServiceControlAccessRights.AllAccess);
+				IntPtr hService = OpenService(hSCManager, serviceName ,ServiceControlAccessRights.AllAccess);
 				// Passing -1 for service type and error control, and null for every string, leaves
 				// those settings unchanged so only the start type is written.
 				ChangeServiceConfig(hService,-1,(int)mode,-1,null,null,IntPtr.Zero,null,null,null,null);
@@ -108,7 +108,7 @@ namespace DrataNia
 		}
 
 		/// <summary>
-		/// Reads the start type through QueryServiceConfig. Any exception maps to Disabled, and
+		/// Reads the start type through QueryServiceConfig. A failed query or any exception maps to Disabled, and
 		/// every start type other than 3 or 4 maps to Automatic.
 		/// </summary>
 		static public ServiceStartMode GetServiceStartType(string serviceName)
@@ -119,19 +119,23 @@ namespace DrataNia
             int sz = mem;
             try
             {
-                Int32 hSCManager = OpenSCManager ( null , null , ServiceControlAccessRights.AllAccess ) ;
-                Int32 hService = OpenService ( hSCManager, serviceName , ServiceControlAccessRights.AllAccess ) ;
+                IntPtr hSCManager = OpenSCManager ( null , null , ServiceControlAccessRights.AllAccess ) ;
+                IntPtr hService = OpenService ( hSCManager, serviceName , ServiceControlAccessRights.AllAccess ) ;
                 // The first call uses a buffer sized only for the fixed struct. When the call
                 // fails and sz reports a larger size, the buffer is reallocated to that size and
                 // the query is repeated.
-                if ( QueryServiceConfig ( hService , bufPtr , mem , ref sz ) == 0 && sz > mem )
+                int queried = QueryServiceConfig ( hService , bufPtr , mem , ref sz ) ;
+                if ( queried == 0 && sz > mem )
                 {
                     Marshal.FreeHGlobal ( bufPtr ) ;
                     bufPtr = Marshal.AllocHGlobal ( sz ) ;
-                    QueryServiceConfig ( hService , bufPtr , sz , ref sz ) ;
+                    queried = QueryServiceConfig ( hService , bufPtr , sz , ref sz ) ;
                 }
                 CloseServiceHandle ( hService ) ;
                 CloseServiceHandle ( hSCManager ) ;
+                // A failed query (no rights, or no such service) leaves the buffer unset.
+                if ( queried == 0 )
+                    return ServiceStartMode.Disabled ;
                 // The struct is read from the buffer after both handles are closed. The strings it
                 // points to lie inside bufPtr, which stays allocated until the finally block.
                 QUERY_SERVICE_CONFIG cfg = ( QUERY_SERVICE_CONFIG ) Marshal.PtrToStructure (  bufPtr, typeof ( QUERY_SERVICE_CONFIG ) ) ;

@@ -47,7 +47,7 @@ namespace DrataNia
             if (null == method)
                 webrequest.Method = (null == content) ? "GET" : "POST";
             else
-                webrequest.Method = "DELETE";
+                webrequest.Method = method;
 
             // A null header collection adds no headers.
             int count = (collHeader == null) ? 0 : collHeader.Count;
@@ -104,10 +104,16 @@ namespace DrataNia
             // declares.
             Encoding responseEncoding = Encoding.GetEncoding(1252);
             StreamReader sr = new StreamReader(webResponse.GetResponseStream(), responseEncoding);
-            string data = sr.ReadToEnd();
-                
-            sr.Close();
-            webResponse.Close();
+            string data;
+            try
+            {
+                data = sr.ReadToEnd();
+            }
+            finally
+            {
+                sr.Close();
+                webResponse.Close();
+            }
 
             return data;
         }

@@ -129,6 +129,11 @@ namespace DrataNia
 					//UTF-8
 					return System.Text.Encoding.UTF8;
 				}
+		        	else if ((unicodeBOM[0] == 255) && (unicodeBOM[1] == 254) && (unicodeBOM[2] == 0) && (unicodeBOM[3] == 0))
+				{
+					//UTF-32
+					return System.Text.Encoding.UTF32;
+				}
 		        	else if ((unicodeBOM[0] == 255) && (unicodeBOM[1] == 254))
 				{
 					//Unicode
@@ -141,8 +146,8 @@ namespace DrataNia
 				}
 		        	else if ((unicodeBOM[0] == 0) && (unicodeBOM[1] == 0) && (unicodeBOM[2] == 254) && (unicodeBOM[3] == 255))
 				{
-					//UTF-32
-					return System.Text.Encoding.UTF32;
+					//UTF-32 big endian
+					return new System.Text.UTF32Encoding(true, true);
 				}
 			}
 
@@ -932,7 +937,7 @@ namespace DrataNia
                 configData[key] = i;
             }
             else
-                i = (int)o;
+                i = Convert.ToInt32(o);
 
             return (int)i;
         }
@@ -965,7 +970,7 @@ namespace DrataNia
                 configData[key] = i;
             }
             else
-                i = (long)o;
+                i = Convert.ToInt64(o);
 
             return (long)i;
         }

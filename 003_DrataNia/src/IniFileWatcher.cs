@@ -21,6 +21,7 @@ namespace DrataNia
         private static Hashtable watchCounters;
 
         private static HpAppLog log;
+        private static object initLock = new object();
 
         private string fileName = null;
 
@@ -29,16 +30,19 @@ namespace DrataNia
         public IniFileWatcher(String watchFileName)
         {
             // Tables are created, and the poller started, on the first construction only.
-            if (watchers == null)
+            lock (initLock)
             {
-                log = new HpAppLog("IniFileWatcher");
+                if (watchers == null)
+                {
+                    log = new HpAppLog("IniFileWatcher");
 
-                log.Debug("Initialize watcher table");
+                    log.Debug("Initialize watcher table");
 
-                watchers = new Hashtable(10);
-                watchCounters = new Hashtable(10);
+                    watchers = new Hashtable(10);
+                    watchCounters = new Hashtable(10);
 
-                EventPoller.Start();
+                    EventPoller.Start();
+                }
             }
 
             fileName = watchFileName;

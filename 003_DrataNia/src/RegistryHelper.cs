@@ -30,7 +30,7 @@ namespace DrataNia
                 RegistryKey regKey = Registry.LocalMachine.OpenSubKey(keyName,true);
                 if ((regKey != null))
                 {
-                    regKey.DeleteValue(name);
+                    regKey.DeleteValue(name, false);
                     regKey.Close();
                 }
             }
@@ -106,15 +106,14 @@ namespace DrataNia
         public static int GetIntValue(String keyName, String name, int defaultVal)
         {
             // The default is returned when the key is missing, the value is missing, or the stored
-            // value is not a DWORD. A string value makes the cast throw, and the catch keeps the
-            // default.
+            // value is not a DWORD, such as a string value.
             int val = defaultVal;
             try
             {
                 RegistryKey regKey = Registry.LocalMachine.OpenSubKey(keyName);
                 if ((regKey != null))
                 {
-                    val = (int)regKey.GetValue(name, defaultVal);
+                    val = regKey.GetValue(name, defaultVal) as int? ?? defaultVal;
                     regKey.Close();
                 }
             }
@@ -277,14 +276,14 @@ namespace DrataNia
         public static String GetStringValue(String keyName, String name, String defaultVal)
         {
             // The default is returned when the key or value is missing, or when the stored value
-            // is not a string, since the cast then throws.
+            // is not a string.
             String val = defaultVal;
             try
             {
                 RegistryKey regKey = Registry.LocalMachine.OpenSubKey(keyName);
                 if ((regKey != null))
                 {
-                    val = (String)regKey.GetValue(name, defaultVal);
+                    val = regKey.GetValue(name, defaultVal) as String ?? defaultVal;
                     regKey.Close();
                 }
             }

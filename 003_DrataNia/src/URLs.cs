@@ -106,7 +106,7 @@ namespace DrataNia
         /// <summary>
         /// Joins each id text with the info text that follows it, as "id=info&amp;". For example,
         /// ids A and B with infos 1 and 2 give "A=1&amp;B=2&amp;". A failed request leaves the XML
-        /// empty.
+        /// empty, and gives no entries.
         /// </summary>
         private String GetVersionEntries()
         {
@@ -121,6 +121,8 @@ namespace DrataNia
             }
 
             string software = "";
+            if (thisXml.Length == 0)
+                return software;
             string node = "";
             System.Xml.XmlTextReader xml =
                 new System.Xml.XmlTextReader(new StringReader(thisXml));

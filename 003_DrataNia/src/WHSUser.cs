@@ -93,6 +93,9 @@ namespace DrataNia
         [DllImport("Netapi32.dll", EntryPoint = "NetUserEnum")]
         private static extern int NetUserEnum([MarshalAs(UnmanagedType.LPWStr)] string servername, int level, int filter, out IntPtr bufptr, int prefmaxlen, out int entriesread, out int totalentries, out int resume_handle);
 
+        [DllImport("Netapi32.dll", EntryPoint = "NetUserGetInfo")]
+        private static extern int NetUserGetInfo([MarshalAs(UnmanagedType.LPWStr)] string servername, [MarshalAs(UnmanagedType.LPWStr)] string username, int level, out IntPtr bufptr);
+
         [DllImport("Netapi32.dll", EntryPoint = "NetApiBufferFree")]
         private static extern int NetApiBufferFree(IntPtr Buffer);
 
@@ -102,6 +105,25 @@ namespace DrataNia
         #endregion
 
         private const string HomeServerUsersGroup = "Windows Home Server Users";
+
+        /// <summary>
+        /// The account's UF_ flags, read at level 20 (USER_INFO_20: three string pointers, then
+        /// usri20_flags); level 11 holds none of them. 0 when they cannot be read.
+        /// </summary>
+        private static int AccountFlags(string userName)
+        {
+            IntPtr bufptr;
+            if (NetUserGetInfo(null, userName, 20, out bufptr) != 0)
+                return 0;
+            try
+            {
+                return Marshal.ReadInt32(bufptr, 3 * IntPtr.Size);
+            }
+            finally
+            {
+                NetApiBufferFree(bufptr);
+            }
+        }
         private static string adminUser = null;
         /// <summary>
         /// On first use, runs a full user scan to learn the first admin name. If no admin is found,
@@ -180,57 +202,62 @@ namespace DrataNia
             // Level 11 returns USER_INFO_11 entries. Passing -1 asks for every entry in a single
             // buffer, so resume_handle is never used.
             int result = NetUserEnum(null, 11, 2, out buffer, -1, out entriesRead, out totalEntries, out resultHandle);
-            if (result == 0 && entriesRead > 0)
+            try
             {
-                IntPtr currentPtr = buffer;
-                for (int i = 0; i < entriesRead; i++)
+                if (result == 0 && entriesRead > 0)
                 {
-                    USER_INFO_11 uinfo = (USER_INFO_11)Marshal.PtrToStructure(currentPtr, typeof(USER_INFO_11));
-                    currentPtr = IntPtr.Add(currentPtr, Marshal.SizeOf(typeof(USER_INFO_11)));
-
-                    // Records the first admin in enumeration order. Once adminUser is set, later
-                    // scans never change it.
-                    if (uinfo.usri11_priv == USER_PRIV_ADMIN && adminUser == null)
-                        adminUser = uinfo.usri11_name;
-
-
-                    // Admins, guests, disabled accounts, locked-out accounts and users outside the
-                    // home server group are all skipped.
-                    if (uinfo.usri11_priv != USER_PRIV_ADMIN
-                        && uinfo.usri11_priv != USER_PRIV_GUEST
-                        && ((uinfo.usri11_auth_flags & UF_ACCOUNTDISABLE) == 0)
-                        && ((uinfo.usri11_auth_flags & UF_LOCKOUT) == 0)
-                        && IsWHSUser(uinfo.usri11_name)
-                        )
+                    IntPtr currentPtr = buffer;
+                    for (int i = 0; i < entriesRead; i++)
                     {
-                        string name = uinfo.usri11_name;
-                        string key = KeyNames.REG_MSWHSUSERS + @"\" + name;
-                        string firstName = RegistryHelper.GetStringValue(key, KeyNames.REG_FIRSTNAME, string.Empty);
-                        string lastName = RegistryHelper.GetStringValue(key, KeyNames.REG_LASTNAME, string.Empty);
-                        // The full name is split only when the registry has neither name set. For
-                        // example, "Mary Ann Lee" splits at its last space into "Mary Ann" and
-                        // "Lee". A name with no space goes entirely into firstName.
-                        if (firstName == string.Empty && lastName == string.Empty && uinfo.usri11_full_name.Length > 0)
+                        USER_INFO_11 uinfo = (USER_INFO_11)Marshal.PtrToStructure(currentPtr, typeof(USER_INFO_11));
+                        currentPtr = IntPtr.Add(currentPtr, Marshal.SizeOf(typeof(USER_INFO_11)));
+
+                        // Records the first admin in enumeration order. Once adminUser is set, later
+                        // scans never change it.
+                        if (uinfo.usri11_priv == USER_PRIV_ADMIN && adminUser == null)
+                            adminUser = uinfo.usri11_name;
+
+
+                        // Admins, guests, disabled accounts, locked-out accounts and users outside the
+                        // home server group are all skipped.
+                        if (uinfo.usri11_priv != USER_PRIV_ADMIN
+                            && uinfo.usri11_priv != USER_PRIV_GUEST
+                            && ((AccountFlags(uinfo.usri11_name) & (UF_ACCOUNTDISABLE | UF_LOCKOUT)) == 0)
+                            && IsWHSUser(uinfo.usri11_name)
+                            )
                         {
-                            int pos = uinfo.usri11_full_name.LastIndexOf(' ');
-                            if (pos > 0)
+                            string name = uinfo.usri11_name;
+                            string key = KeyNames.REG_MSWHSUSERS + @"\" + name;
+                            string firstName = RegistryHelper.GetStringValue(key, KeyNames.REG_FIRSTNAME, string.Empty);
+                            string lastName = RegistryHelper.GetStringValue(key, KeyNames.REG_LASTNAME, string.Empty);
+                            // The full name is split only when the registry has neither name set. For
+                            // example, "Mary Ann Lee" splits at its last space into "Mary Ann" and
+                            // "Lee". A name with no space goes entirely into firstName.
+                            if (firstName == string.Empty && lastName == string.Empty && uinfo.usri11_full_name.Length > 0)
                             {
-                                firstName = uinfo.usri11_full_name.Substring(0, pos).Trim();
-                                lastName = uinfo.usri11_full_name.Substring(pos).Trim();
+                                int pos = uinfo.usri11_full_name.LastIndexOf(' ');
+                                if (pos > 0)
+                                {
+                                    firstName = uinfo.usri11_full_name.Substring(0, pos).Trim();
+                                    lastName = uinfo.usri11_full_name.Substring(pos).Trim();
+                                }
+                                else
+                                {
+                                    firstName = uinfo.usri11_full_name;
+                                    lastName = "";
+                                }
                             }
-                            else
-                            {
-                                firstName = uinfo.usri11_full_name;
-                                lastName = "";
-                            }
+                            bool isRemote = RegistryHelper.GetBoolValue(key, KeyNames.REG_ISREMOTE, false);
+                            users.Add(new WHS_UserInfo(name, firstName, lastName, admins.Contains(name), isRemote));
                         }
-                        bool isRemote = RegistryHelper.GetBoolValue(key, KeyNames.REG_ISREMOTE, false);
-                        users.Add(new WHS_UserInfo(name, firstName, lastName, admins.Contains(name), isRemote));
                     }
                 }
             }
-            // The buffer is freed even when the enumeration failed or returned no entries.
-            NetApiBufferFree(buffer);
+            finally
+            {
+                // The buffer is freed even when the enumeration failed or returned no entries.
+                NetApiBufferFree(buffer);
+            }
             return (WHS_UserInfo[])users.ToArray(typeof(WHS_UserInfo));
         }
     }
