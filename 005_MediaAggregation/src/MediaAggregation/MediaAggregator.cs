@@ -125,6 +125,7 @@ namespace MediaAggregation
           Thread.Sleep( TimeSpan.FromSeconds( 1 ) );
         }
       } while ( !Exiting || curElement != null || TrackList.Count > 0 );
+      Interlocked.Decrement( ref workersRunning );
     }
 
     public void SyncWithServer()
@@ -153,6 +154,8 @@ namespace MediaAggregation
 
         // setup worker processes to copy files
         // Workers start before any track is queued and idle until the analysis enqueues copies.
+        Exiting = false;
+        workersRunning = MaxWorkers;
         for ( int i = 0; i < MaxWorkers; ++i )
           ThreadPool.QueueUserWorkItem( new WaitCallback( StartProc ), i );
 
@@ -253,7 +256,7 @@ namespace MediaAggregation
         // Set in finally so workers stop on every exit path, including early returns.
         Exiting = true;
 
-        // wait until queue is empty
+        // wait until queue is empty and the workers have ended their copies
         bool empty = false;
         int thisCnt = 0;
         do
@@ -262,9 +265,9 @@ namespace MediaAggregation
           {
             thisCnt = TrackList.Count;
           }
-          empty = ( thisCnt == 0 );
+          empty = ( thisCnt == 0 && workersRunning <= 0 );
           if ( !empty )
-            Thread.Sleep( TimeSpan.FromSeconds( thisCnt ) );
+            Thread.Sleep( TimeSpan.FromSeconds( Math.Max( thisCnt, 1 ) ) );
         } while ( !empty );
 
         if ( bBeginCopy )
@@ -283,5 +286,6 @@ namespace MediaAggregation
     /// </summary>
     private static Queue<Track> tracks = new Queue<Track>( MaxWorkers );
     private static bool exiting = false;
+    private static int workersRunning = 0;
   }
 }

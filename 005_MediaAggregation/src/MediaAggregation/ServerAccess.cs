@@ -161,6 +161,7 @@ namespace MediaAggregation
         net.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
         // The process is not awaited, so the recheck below may run before net use finishes.
         net.Start();
+        net.Close();
 
         // check again
         if ( !Directory.Exists( path ) )
@@ -357,6 +358,11 @@ namespace MediaAggregation
         catch(Exception ex)
         {
           Console.WriteLine( "Exception: {0}", ex.ToString() );
+          // The caller learns that the index was not saved; the partial file, which would not load
+          // again, is removed.
+          xWrite.Close();
+          File.Delete( libraryPath );
+          throw;
         }
         xWrite.Close();
       }
@@ -444,16 +450,21 @@ namespace MediaAggregation
       FileStream fs = new FileStream( plistName, FileMode.Create, FileAccess.Write );
       StreamWriter pl = new StreamWriter( fs );
 
-      foreach ( Track track in pList.Tracks )
+      try
       {
-        string serverName = track.ServerFilePath;
-        // Written relative to the user folder so the playlist still resolves when the share is
-        // reached by another path.
-        serverName = serverName.Replace( serverTrackPath, @"..\" );
-        pl.WriteLine( serverName );
+        foreach ( Track track in pList.Tracks )
+        {
+          string serverName = track.ServerFilePath;
+          // Written relative to the user folder so the playlist still resolves when the share is
+          // reached by another path.
+          serverName = serverName.Replace( serverTrackPath, @"..\" );
+          pl.WriteLine( serverName );
+        }
       }
-
-      pl.Close();
+      finally
+      {
+        pl.Close();
+      }
     }
   }
 }
