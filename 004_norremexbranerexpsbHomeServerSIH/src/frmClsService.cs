@@ -264,7 +264,8 @@ namespace norremex.branerex.psb.HomeServer.SI.HPHSConnector
                 string strLogMessage = "Unable to find registry value " + Key + @"\" + subKey + " - " + ex.Message;
                 log.Error(strLogMessage);
             }
-            strHomeServerGUID = new IniFile("Servers", true).GetString("ipaddress", null);
+            if ("NULL" == strHomeServerGUID)
+                strHomeServerGUID = new IniFile("Servers", true).GetString("ipaddress", null);
 
             if (null == strHomeServerGUID)
             {

@@ -107,6 +107,7 @@ namespace norremex.branerex.psb.HomeServer.SI.ConnectorSink
             // so it remains after the process exits.
             DrataNia.IniFile iniFile = new DrataNia.IniFile("Webshare", true);
             string strCurrentServerName = iniFile.GetString("LocalDomainUrl");
+            iniFile.Dispose();
             return strCurrentServerName;
         }
 
@@ -121,6 +122,7 @@ namespace norremex.branerex.psb.HomeServer.SI.ConnectorSink
             // given.
             iniFile.SetString("LocalDomainUrl", name);
             iniFile.Save();
+            iniFile.Dispose();
         }
 
         /// <summary>
