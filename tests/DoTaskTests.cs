@@ -209,21 +209,11 @@ public class DoTaskTests : TestBase
     {
         RecordServerName(ServerName);
         string music = CopyTestMusic();
-        TextWriter console = Console.Out;
-        try
+        RunDoTask(main =>
         {
-            RunDoTask(main =>
-            {
-                Click(Child<iTuneSetting>(main), "btniTuneDone");
-                return true;
-            }, "user", "cc_itunes");
-        }
-        finally
-        {
-            Console.Out.Close();
-            Console.SetOut(console);
-            Console.SetError(console);
-        }
+            Click(Child<iTuneSetting>(main), "btniTuneDone");
+            return true;
+        }, "user", "cc_itunes");
         string user = Path.Combine(ServerDisk, "Music", Environment.MachineName, Environment.UserName);
         Assert.Equal("ID3 second track", File.ReadAllText(Path.Combine(ServerDisk, "Music", Environment.MachineName) + Path.Combine(music, "Media", "second.mp3")));
         Assert.True(File.Exists(Path.Combine(user, "Road Trip.m3u")));

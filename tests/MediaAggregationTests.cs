@@ -5,17 +5,6 @@ using Xunit;
 
 public class MediaAggregatorTests : TestBase
 {
-    /// <summary>
-    /// A sync sends the console to its log file for the rest of the process; this closes the log
-    /// as the end of the process would.
-    /// </summary>
-    static void EndOfProcess(TextWriter console)
-    {
-        Console.Out.Close();
-        Console.SetOut(console);
-        Console.SetError(console);
-    }
-
     [Fact]
     public void SyncCopiesTheLibraryToTheMusicShareAndASecondSyncChangesNothing()
     {
@@ -24,9 +13,7 @@ public class MediaAggregatorTests : TestBase
         string machine = Path.Combine(ServerDisk, "Music", Environment.MachineName);
         string user = Path.Combine(machine, Environment.UserName);
 
-        TextWriter console = Console.Out;
         new MediaAggregator().SyncWithServer();
-        EndOfProcess(console);
 
         string first = machine + Path.Combine(music, "Media", "first song.mp3");
         string second = machine + Path.Combine(music, "Media", "second.mp3");
@@ -38,7 +25,6 @@ public class MediaAggregatorTests : TestBase
 
         DateTime written = File.GetLastWriteTimeUtc(Path.Combine(user, "Library.xml"));
         new MediaAggregator().SyncWithServer();
-        EndOfProcess(console);
 
         Assert.Equal(written, File.GetLastWriteTimeUtc(Path.Combine(user, "Library.xml")));
         Assert.Equal(new[] { second, first }, File.ReadAllLines(Path.Combine(user, "Road Trip.m3u")));

@@ -135,6 +135,7 @@ namespace MediaAggregation
       Directory.CreateDirectory( logDir );
       string logFile = logDir + @"\MediaAggregator.txt";
       bool bBeginCopy = false;
+      TextWriter console = Console.Out, error = Console.Error;
 
       try
       {
@@ -275,6 +276,14 @@ namespace MediaAggregation
           Console.WriteLine( "Finish data copy at {0} on {1}",
                              DateTime.Now.ToString( "T" ), DateTime.Today.ToString( "d" ) );
           Console.Out.Flush();
+        }
+
+        // Once the copies have ended, the log file is closed and the console given back.
+        if ( Console.Out != console )
+        {
+          Console.Out.Close();
+          Console.SetOut( console );
+          Console.SetError( error );
         }
       }
     }
