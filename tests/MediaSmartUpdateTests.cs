@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Drarovik.Software.Networking;
 using DrataNia;
@@ -46,11 +50,52 @@ public class MediaSmartUpdaterTests : TestBase
     }
 
     [Fact]
+    public void ServerCheckAsksAgainWhenAStatusStreamEndsBeforeComplete()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        HttpListener listener = new HttpListener();
+        listener.Prefixes.Add("http://localhost:" + port + "/");
+        listener.Start();
+        int polls = 0;
+        Thread server = new Thread(() =>
+        {
+            try
+            {
+                while (true)
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    string status = context.Request.Url.AbsolutePath.EndsWith("/forceinterval") && ++polls == 1 ? "RUNNING" : "COMPLETE";
+                    byte[] body = Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?>\n<r><status>" + status + "</status><message>No update found</message></r>\n");
+                    context.Response.ContentType = "application/xml";
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+            }
+            catch (HttpListenerException)
+            {
+            }
+        });
+        server.IsBackground = true;
+        server.Start();
+
+        URLs urls = new URLs("localhost:" + port);
+        using (MediaSmartUpdater updater = new MediaSmartUpdater(false, urls))
+            updater.CheckForSoftwareUpdate(urls.MSU_FORCE_UPDATE_CHECK);
+        listener.Stop();
+        Assert.Equal(2, polls);
+    }
+
+    [Fact]
     public void IntervalSettingsMoveBetweenTheSettingsFileAndTheServer()
     {
         URLs urls = new URLs(ServerName);
         using (MediaSmartUpdater updater = new MediaSmartUpdater(urls))
         {
+            // The settings file agrees first: a config change heard meanwhile sends the file's values.
+            updater.UpdateIni(14, false, true);
             updater.UpdateMSUConfig(14, false, true);
             MediaSmartUpdater.Settings server = updater.GetSettingsValues();
             Assert.Equal(14, server.nDays);

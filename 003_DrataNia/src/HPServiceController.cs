@@ -108,8 +108,8 @@ namespace DrataNia
 		}
 
 		/// <summary>
-		/// Reads the start type through QueryServiceConfig. A failed query or any exception maps to Disabled, and
-		/// every start type other than 3 or 4 maps to Automatic.
+		/// Reads the start type through QueryServiceConfig. A failed query or any exception maps to
+		/// Disabled, and every start type other than 3 or 4 maps to Automatic.
 		/// </summary>
 		static public ServiceStartMode GetServiceStartType(string serviceName)
 		{

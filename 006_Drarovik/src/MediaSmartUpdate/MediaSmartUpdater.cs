@@ -485,6 +485,13 @@ namespace MediaSmartUpdate
 				{
 					WebShareUrl = ConstructClientUrl(WebShareUrl);
 				}
+				else
+				{
+					// The server's dialog is made on this thread before its workers start, which
+					// report to it and close it once it shows.
+					CreateProgressDialog();
+					IntPtr dialog = progress.Handle;
+				}
 				
 				CreateWorkers(WebShareUrl);
 
@@ -824,7 +831,7 @@ namespace MediaSmartUpdate
 		private int UpdateStatusWithMessage(string message) 
 		{
 			string status = ExtractMessage(message);
-			if (!String.IsNullOrEmpty(status) && (progress == null || !status.Equals(progress.ProgressLabel)))
+			if (!String.IsNullOrEmpty(status) && !status.Equals(progress.ProgressLabel))
 			{
 				Label = status;
 				int last = status.LastIndexOf('.');
