@@ -45,7 +45,9 @@ public class DoTaskTests : TestBase
         {
             MethodInfo main = typeof(DoTaskMain).Assembly.GetType("DoTask.Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
             main.Invoke(null, new object[] { args });
-            WaitFor(() => false, 300);
+            // Waits without handling messages, while the download dialog's own thread may still be
+            // closing it: Mono's window system can deadlock two threads that both handle messages.
+            System.Threading.Thread.Sleep(300);
         }
         finally
         {
@@ -113,10 +115,9 @@ public class DoTaskTests : TestBase
         {
             // The download is launched before the task starts, and DoTask ends for its install.
             bool started = false;
-            RunDoTask(main => started = true, "user", "cc_mcpc");
+            Assert.Empty(RunDoTask(main => started = true, "user", "cc_mcpc"));
             Assert.False(started);
-            Assert.True(WaitQuietly(() => EventLogText("MediaSmart Server Software Update").Contains("Launching file " + download), 30000));
-            Assert.True(WaitQuietly(() => Array.TrueForAll(new List<Form>(OpenForms()).ToArray(), f => !(f is MediaSmartUpdate.frmProgressBar)), 10000));
+            Assert.Contains("Launching file " + download, EventLogText("MediaSmart Server Software Update"));
             Assert.Equal(content, File.ReadAllBytes(download));
         }
         finally
