@@ -487,8 +487,8 @@ namespace MediaSmartUpdate
 				}
 				else
 				{
-					// The server's dialog is made on this thread before its workers start, which
-					// report to it and close it once it shows.
+					// The server's dialog, window handle included, is made on this thread before its
+					// workers start: they report to it, and close it once it shows.
 					CreateProgressDialog();
 					IntPtr dialog = progress.Handle;
 				}
