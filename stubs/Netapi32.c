@@ -2,8 +2,8 @@
  * Stand-in for the Windows account list that DrataNia.WHSUser reads through Netapi32.dll.
  * Built as libNetapi32.so, which Mono loads for [DllImport("Netapi32.dll")]. It answers
  * NetUserEnum (level 11), NetUserGetInfo (level 20), NetUserGetLocalGroups (level 0) and
- * NetApiBufferFree from a text file
- * named by the environment variable NETAPI32_ACCOUNTS, one account a line:
+ * NetApiBufferFree from a text file named by the environment variable NETAPI32_ACCOUNTS, one
+ * account a line:
  *     name|full name|privilege|flags|group,group
  * privilege: 0 guest, 1 user, 2 administrator; flags: the UF_ bits (2 disabled, 16 locked out),
  * given at level 20 (level 11 carries operator privileges instead, none here).
@@ -119,56 +119,61 @@ int NetUserEnum(const wchar16 *servername, int level, int filter, void **bufptr,
     return 0;
 }
 
+/* The index of the account named username, or -1. */
+static int find_account(account *list, int n, const wchar16 *username)
+{
+    int i;
+    for (i = 0; i < n; i++)
+        if (same_name(username, list[i].name))
+            return i;
+    return -1;
+}
+
 int NetUserGetInfo(const wchar16 *servername, const wchar16 *username, int level, void **bufptr)
 {
     account list[MAX_ACCOUNTS];
     int i, n = read_accounts(list);
+    USER_INFO_20 *info;
+    char *pool;
     *bufptr = NULL;
     if (n < 0 || level != 20)
         return ERROR_ACCESS_DENIED;
-    for (i = 0; i < n; i++) {
-        if (same_name(username, list[i].name)) {
-            USER_INFO_20 *info = calloc(1, sizeof *info + (128 + 256) * sizeof(wchar16));
-            char *pool = (char *)(info + 1);
-            info->usri20_name = put_string(&pool, list[i].name);
-            info->usri20_full_name = put_string(&pool, list[i].full);
-            info->usri20_flags = list[i].flags;
-            info->usri20_user_rid = 1000 + i;
-            *bufptr = info;
-            return 0;
-        }
-    }
-    return NERR_UserNotFound;
+    if ((i = find_account(list, n, username)) < 0)
+        return NERR_UserNotFound;
+    info = calloc(1, sizeof *info + (128 + 256) * sizeof(wchar16));
+    pool = (char *)(info + 1);
+    info->usri20_name = put_string(&pool, list[i].name);
+    info->usri20_full_name = put_string(&pool, list[i].full);
+    info->usri20_flags = list[i].flags;
+    info->usri20_user_rid = 1000 + i;
+    *bufptr = info;
+    return 0;
 }
 
 int NetUserGetLocalGroups(const wchar16 *servername, const wchar16 *username, int level, int flags,
                           void **bufptr, int prefmaxlen, int *entriesread, int *totalentries)
 {
     account list[MAX_ACCOUNTS];
-    int i, n = read_accounts(list);
+    int i, count = 0, n = read_accounts(list);
+    char *g, *save = NULL, *pool;
+    LOCALGROUP_USERS_INFO_0 *groups;
     *bufptr = NULL;
     *entriesread = *totalentries = 0;
     if (n < 0 || level != 0)
         return ERROR_ACCESS_DENIED;
-    for (i = 0; i < n; i++) {
-        if (same_name(username, list[i].name)) {
-            int count = 0;
-            char *g, *save = NULL, *pool;
-            LOCALGROUP_USERS_INFO_0 *groups;
-            for (g = list[i].groups; *g; g++)
-                count += *g == ',';
-            count += list[i].groups[0] != 0;
-            groups = calloc(1, count * sizeof *groups + 512 * sizeof(wchar16) + 1);
-            pool = (char *)(groups + count);
-            count = 0;
-            for (g = strtok_r(list[i].groups, ",", &save); g; g = strtok_r(NULL, ",", &save))
-                groups[count++].groupname = put_string(&pool, g);
-            *bufptr = groups;
-            *entriesread = *totalentries = count;
-            return 0;
-        }
-    }
-    return NERR_UserNotFound;
+    if ((i = find_account(list, n, username)) < 0)
+        return NERR_UserNotFound;
+    for (g = list[i].groups; *g; g++)
+        count += *g == ',';
+    count += list[i].groups[0] != 0;
+    groups = calloc(1, count * sizeof *groups + 512 * sizeof(wchar16) + 1);
+    pool = (char *)(groups + count);
+    count = 0;
+    for (g = strtok_r(list[i].groups, ",", &save); g; g = strtok_r(NULL, ",", &save))
+        groups[count++].groupname = put_string(&pool, g);
+    *bufptr = groups;
+    *entriesread = *totalentries = count;
+    return 0;
 }
 
 int NetApiBufferFree(void *buffer)
