@@ -298,7 +298,6 @@ public static class Analyser
     {
         // A null path throws here, and so does a track with a null FileName in any of the
         // comparisons.
-        string newFilePath = strFilePath.Replace(":", string.Empty);
-        return newFilePath;
+        return strFilePath.Replace(":", string.Empty);
     }
 }

@@ -109,7 +109,7 @@ namespace DrataNia
 
 		/// <summary>
 		/// Reads the start type through QueryServiceConfig. A failed query or any exception maps to
-		/// Disabled, and every start type other than 3 or 4 maps to Automatic.
+		/// Disabled, and every start type other than Manual or Disabled maps to Automatic.
 		/// </summary>
 		static public ServiceStartMode GetServiceStartType(string serviceName)
 		{
@@ -139,10 +139,9 @@ namespace DrataNia
                 // The struct is read from the buffer after both handles are closed. The strings it
                 // points to lie inside bufPtr, which stays allocated until the finally block.
                 QUERY_SERVICE_CONFIG cfg = ( QUERY_SERVICE_CONFIG ) Marshal.PtrToStructure (  bufPtr, typeof ( QUERY_SERVICE_CONFIG ) ) ;
-                // 4 and 3 are the raw start-type codes for disabled and manual.
-                if ( cfg.dwStartType ==  4 )
+                if ( cfg.dwStartType == (int) ServiceStartMode.Disabled )
                     return ServiceStartMode.Disabled ;
-                else if ( cfg.dwStartType ==  3 )
+                else if ( cfg.dwStartType == (int) ServiceStartMode.Manual )
                     return ServiceStartMode.Manual ;
                 else
                     return ServiceStartMode.Automatic ;

@@ -841,8 +841,7 @@ namespace DrataNia
 
 	public string GetString(string key)
 	{
-		string val = GetString(key, "");
-		return val;
+		return GetString(key, "");
 	}
 
 	public string GetString(string key, string defaultVal)
@@ -939,7 +938,7 @@ namespace DrataNia
             else
                 i = Convert.ToInt32(o);
 
-            return (int)i;
+            return i;
         }
         catch (System.Collections.Generic.KeyNotFoundException)
         {
@@ -972,7 +971,7 @@ namespace DrataNia
             else
                 i = Convert.ToInt64(o);
 
-            return (long)i;
+            return i;
         }
         catch (System.Collections.Generic.KeyNotFoundException)
         {

@@ -45,9 +45,7 @@ namespace DrataNia
 
                 // Reads DomainUrl from the Webshare section of the ini file each time. When the
                 // key is empty, the result is just "/Webshare".
-                string url = iniFile.GetString("DomainUrl") + "/Webshare";
-
-                return url;
+                return iniFile.GetString("DomainUrl") + "/Webshare";
             }
         }
 

@@ -194,8 +194,7 @@ namespace DrataNia
             iniFile.Load();
 
             string serverLoginNames = iniFile.GetString("ServerLoginNames", " ");
-            string z = serverLoginNames;
-            string[] names = z.Split(new char[] { ',' });
+            string[] names = serverLoginNames.Split(new char[] { ',' });
             StringCollection admins = new StringCollection();
             admins.AddRange(names);
 

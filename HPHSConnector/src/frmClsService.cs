@@ -90,7 +90,7 @@ namespace norremex.branerex.psb.HomeServer.SI.HPHSConnector
             RM = new ResourceManager("norremex.branerex.psb.HomeServer.SI.HPHSConnector.frmClsService", Assembly.GetExecutingAssembly());
             string asmPath = Assembly.GetExecutingAssembly().GetName().CodeBase;
             string strTrimmedApplicationPath = Path.GetDirectoryName(new Uri(asmPath).LocalPath);
-            m_strExeConfigFile = strTrimmedApplicationPath.Substring(0) + "\\HPHSConnector.exe.config";
+            m_strExeConfigFile = strTrimmedApplicationPath + "\\HPHSConnector.exe.config";
             
             //Get product version and Write it in ini file.
             prodInifile = new IniFile("ProductInfo", true);

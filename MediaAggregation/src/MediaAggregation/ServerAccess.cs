@@ -255,10 +255,8 @@ namespace MediaAggregation
     public string
     XlateClientFilePath2Server( string clientFP )
     {
-      string retStr = clientFP;
       // Normalized as LoadLibraryXml normalizes the paths it reads back, so the two compare equal.
-      retStr = Path.GetFullPath( serverTrackPath + retStr.Replace( ":", "" ) );
-      return retStr;
+      return Path.GetFullPath( serverTrackPath + clientFP.Replace( ":", "" ) );
     }
     
     private void LoadLibraryXml( string library )

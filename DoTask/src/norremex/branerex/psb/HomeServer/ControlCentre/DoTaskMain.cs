@@ -185,8 +185,8 @@ namespace norremex.branerex.psb.HomeServer.ControlCentre
             {
                 try
                 {
-                    UserType = (string)args[0];
-                    argTabValue = (string)args[1];
+                    UserType = args[0];
+                    argTabValue = args[1];
                     // Split string and get parameter
                     string[] tabdetails = argTabValue.Split(new Char[] { '_' });
                     strTaskName = tabdetails[1];

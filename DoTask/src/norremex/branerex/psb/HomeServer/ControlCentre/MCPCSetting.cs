@@ -8,7 +8,7 @@ namespace norremex.branerex.psb.HomeServer.ControlCentre
     public partial class MCPCSetting : Form
     {
         const string defaultServerName = "SERVER";
-        const string defaultOffloadLocation = (string)"\\Videos\\Recorded TV";
+        const string defaultOffloadLocation = "\\Videos\\Recorded TV";
         const string defaultAgentServiceName = "Agent";
 
         public MCPCSetting(string strServername)

@@ -73,7 +73,7 @@ namespace norremex.branerex.psb.HomeServer.ControlCentre
                             {
                                 // A ninth text node overruns the array, and the catch below
                                 // handles it.
-                                straValue[iCount]= Readingtags.Value.ToString();   
+                                straValue[iCount]= Readingtags.Value;   
                                 iCount++;
                         break;
                             }
