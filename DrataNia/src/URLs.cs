@@ -111,8 +111,8 @@ namespace DrataNia
             String thisXml = "";
             try
             {
-                HttpRequestResponse httpType = new HttpRequestResponse("http://" + HOST + "/MediaSmartUpdate/rest/version");
-                thisXml = httpType.SendRequest();
+                HttpRequestResponse request = new HttpRequestResponse("http://" + HOST + "/MediaSmartUpdate/rest/version");
+                thisXml = request.SendRequest();
             }
             catch (Exception e)
             {

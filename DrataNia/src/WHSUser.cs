@@ -186,7 +186,7 @@ namespace DrataNia
             System.Collections.ArrayList users = new System.Collections.ArrayList();
             int entriesRead;
             int totalEntries;
-            int resultHandle;
+            int resumeHandle;
             IntPtr buffer;
 
             IniFile iniFile = new IniFile();
@@ -200,7 +200,7 @@ namespace DrataNia
 
             // Level 11 returns USER_INFO_11 entries. Passing -1 asks for every entry in a single
             // buffer, so resume_handle is never used.
-            int result = NetUserEnum(null, 11, 2, out buffer, -1, out entriesRead, out totalEntries, out resultHandle);
+            int result = NetUserEnum(null, 11, 2, out buffer, -1, out entriesRead, out totalEntries, out resumeHandle);
             try
             {
                 if (result == 0 && entriesRead > 0)

@@ -249,30 +249,30 @@ namespace norremex.branerex.psb.HomeServer.SI.HPHSConnector
         /// <param name="subKey">subKey.</param>
         /// <param name="Key">Key.</param>
         /// <returns>return Home Server Name.</returns>
-        private string GetPath(string subKey, string Key)
+        private string GetServerName(string subKey, string Key)
         {
             RegistryKey rk;
-            string strHomeServerGUID = "NULL";
+            string strHomeServerName = "NULL";
 
             try
             {
                 rk = Registry.LocalMachine.OpenSubKey(subKey);
-                strHomeServerGUID = rk.GetValue(Key).ToString();
+                strHomeServerName = rk.GetValue(Key).ToString();
             }
             catch (Exception ex)
             {
                 string strLogMessage = "Unable to find registry value " + Key + @"\" + subKey + " - " + ex.Message;
                 log.Error(strLogMessage);
             }
-            if ("NULL" == strHomeServerGUID)
-                strHomeServerGUID = new IniFile("Servers", true).GetString("ipaddress", null);
+            if ("NULL" == strHomeServerName)
+                strHomeServerName = new IniFile("Servers", true).GetString("ipaddress", null);
 
-            if (null == strHomeServerGUID)
+            if (null == strHomeServerName)
             {
                 this.cnfg = new IniFile("Login", true);
-                strHomeServerGUID = this.cnfg.GetString("ServerName", "NULL");
+                strHomeServerName = this.cnfg.GetString("ServerName", "NULL");
             }
-            return strHomeServerGUID.Trim();
+            return strHomeServerName.Trim();
         }
         #endregion
 

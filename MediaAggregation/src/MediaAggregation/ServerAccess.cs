@@ -427,11 +427,10 @@ namespace MediaAggregation
       string line;
       while ( ( line = pl.ReadLine() ) != null )
       {
-        string serverName = line;
         // Playlist lines are relative to the user folder, so ..\ stands for the machine folder
         // holding the tracks.
-        serverName = serverName.Replace( @"..\", serverTrackPath );
-        Track thisTrack = tracks.Find( serverName );
+        string trackPath = line.Replace( @"..\", serverTrackPath );
+        Track thisTrack = tracks.Find( trackPath );
         if ( thisTrack != null )
           pList.Tracks.Add( thisTrack );
       }
@@ -452,11 +451,10 @@ namespace MediaAggregation
       {
         foreach ( Track track in pList.Tracks )
         {
-          string serverName = track.ServerFilePath;
           // Written relative to the user folder so the playlist still resolves when the share is
           // reached by another path.
-          serverName = serverName.Replace( serverTrackPath, @"..\" );
-          pl.WriteLine( serverName );
+          string trackPath = track.ServerFilePath.Replace( serverTrackPath, @"..\" );
+          pl.WriteLine( trackPath );
         }
       }
       finally

@@ -114,12 +114,12 @@ namespace MediaAggregation
           metaData = node.SelectNodes( "array/dict/key[text()='Track ID']" );
           foreach ( XmlNode itemNode in metaData )
           {
-            nameValue = itemNode.NextSibling.InnerText;
-            if ( nameValue != String.Empty )
+            string trackId = itemNode.NextSibling.InnerText;
+            if ( trackId != String.Empty )
             {
               // IDs that refer to skipped non-file tracks return null and are left out of the
               // playlist.
-              Track thisTrack = tracks.Find( Convert.ToInt32( nameValue ) );
+              Track thisTrack = tracks.Find( Convert.ToInt32( trackId ) );
               if ( thisTrack != null )
                 playListItem.Tracks.Add( thisTrack );
             }
@@ -133,7 +133,7 @@ namespace MediaAggregation
     private void 
     BuildTracks()
     {
-      string uncPath = Environment.GetFolderPath( Environment.SpecialFolder.MyMusic ) + @"\iTunes\";
+      string iTunesFolder = Environment.GetFolderPath( Environment.SpecialFolder.MyMusic ) + @"\iTunes\";
 
       tracks.Clear();
       XmlNodeList trackSet;
@@ -142,9 +142,9 @@ namespace MediaAggregation
       foreach ( XmlNode node in trackSet )
       {
         // Get appropriate node attributes and store in Track class
-        string nodeName = GetAttributeValue( node, "Track Type" );
+        string trackType = GetAttributeValue( node, "Track Type" );
         // Only local files are synced; any other track type, or one with no type key, is skipped.
-        if ( nodeName != "File" )
+        if ( trackType != "File" )
           continue;
         
         Track track = new Track();
@@ -159,7 +159,7 @@ namespace MediaAggregation
           // Relative locations are resolved against the iTunes folder under My Music.
           if ( nodeValue.StartsWith( "../" ) )
           {
-            nodeValue = uncPath + nodeValue;
+            nodeValue = iTunesFolder + nodeValue;
           }
           nodeValue = Uri.UnescapeDataString( nodeValue );
           track.ClientFilePath = Path.GetFullPath( nodeValue );

@@ -181,8 +181,8 @@ namespace MediaSmartUpdate
 			ini.SetString("msu-notify", Convert.ToString(notify));
 			ini.Save();
 
-			HttpRequestResponse post = new HttpRequestResponse(m_urls.MSU_INTERVAL_NOTICE); 
-			post.SendRequest();				
+			HttpRequestResponse notice = new HttpRequestResponse(m_urls.MSU_INTERVAL_NOTICE); 
+			notice.SendRequest();				
 		}
 
 		/// <summary>
@@ -683,32 +683,32 @@ namespace MediaSmartUpdate
 						{
 							do 
 							{
-								int issue = -1;
+								int docStart = -1;
 								current = reader.ReadLine();
 								if (current != null)
 								{
-									issue = current.IndexOf("<?");	// there may be more than xml doc response per line
+									docStart = current.IndexOf("<?");	// there may be more than xml doc response per line
 								}
 
 								if (indicator == null || indicator.CancellationPending) 
 									break;
 
-								if ((issue > -1 && buffer.Length > current.Length) || issue > 0)
+								if ((docStart > -1 && buffer.Length > current.Length) || docStart > 0)
 								{
-									int pct = UpdateStatusWithMessage(buffer + current.Substring(0, issue));
+									int pct = UpdateStatusWithMessage(buffer + current.Substring(0, docStart));
 								
-									status = ExtractStatus(buffer + current.Substring(0, issue));
+									status = ExtractStatus(buffer + current.Substring(0, docStart));
 									Percentage = (pct < 0) ? Percentage + 2 : pct;
 								
 									if (!String.IsNullOrEmpty(status) && status.ToUpper().Equals("COMPLETE"))
 									{
-										buffer = buffer + current.Substring(0, issue);
+										buffer = buffer + current.Substring(0, docStart);
 										break;
 									}
 									else 
 									{
 										// reset buffer
-										buffer = current.Substring(issue);
+										buffer = current.Substring(docStart);
 									}
 								}
 								else
